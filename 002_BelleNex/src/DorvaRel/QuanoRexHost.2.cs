@@ -1,0 +1,36 @@
+using System.Security.Permissions;
+using System.Runtime.CompilerServices;
+using System.Security;
+using QuanoRex;
+using QuanoRex.Util;
+using System.ServiceModel;
+using QuanoRex.PluginService;
+using System.ServiceModel.Description;
+using System.ServiceModel.Channels;
+using System.Windows.Threading;
+
+namespace DorvaRel
+{
+    /// <summary>
+    /// Declared in order from most to least verbose, with NONE last.
+    /// </summary>
+    internal enum QuanoRexHostLogLevel
+    {
+        DEBUG,
+        ERROR,
+        NONE
+    }
+
+    /// <summary>
+    /// The button id is a long here but an int in the plugin callback.
+    /// </summary>
+    internal delegate void ActiveButtonDelegate(long buttonId);
+    /// <summary>
+    /// The up value is a byte flag for release rather than press, as it comes from the pen.
+    /// </summary>
+    internal delegate void ButtonClickDelegate(byte buttonId, byte up);
+    internal delegate void InitDelegate(bool success);
+    internal delegate void MousePadDelegate();
+    internal delegate void NewTextDelegate(string newText);
+    internal delegate void PenConnectionDelegate(PenConnectionStatus penStatus);
+}

@@ -1,0 +1,229 @@
+using System;
+
+using System.Collections;
+using System.Collections.Generic;
+
+using System.Threading;
+
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Timers;
+
+namespace JalriNixStarter.Util
+{
+    class Installer
+    {
+        public event AsyncCompletedEventHandler InstallCompletedHandler;
+        public event ElapsedEventHandler InstallTimeoutHandler;
+
+        private bool bgw_cancelled;
+        private bool p_installing;
+        private string installerFileName;
+        private IList<string> installerArguments;
+
+
+        public string InstallerFileName
+        {
+            get { return installerFileName; }
+            set { installerFileName = value; }
+        }
+
+        public IList<string> InstallerArguments
+        {
+            get { return installerArguments; }
+            set { installerArguments = value; }
+        }
+
+        private System.Timers.Timer timer = new System.Timers.Timer(600 * 1000); // 600 seconds
+        private System.ComponentModel.BackgroundWorker bgw = new System.ComponentModel.BackgroundWorker();
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public Installer()
+        {
+            Initialize(null);
+        }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="obj">Reference to the Windows Form</param>
+        public Installer(ISynchronizeInvoke obj)
+        {
+            Initialize(obj);
+        }
+
+        /// <summary>
+        /// Setup the bgw and timer  
+        /// </summary>
+        /// <param name="syncobj">Reference to the form add to Timer.SynchronizingObject member</param>
+        private void Initialize(ISynchronizeInvoke syncobj)
+        {
+            //
+            // Timer
+            //
+            timer.Elapsed += new System.Timers.ElapsedEventHandler(timer_TimedEvent);
+            timer.Enabled = false;
+            timer.AutoReset = false;
+            timer.SynchronizingObject = syncobj;
+
+            //
+            // BackgroundWorker
+            //
+            bgw.DoWork += new DoWorkEventHandler(this.bgw_DoWork);
+            bgw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.bgw_RunWorkerCompleted);
+            bgw.WorkerReportsProgress = false;
+            bgw.WorkerSupportsCancellation = true;
+
+            bgw_cancelled = false;
+        }
+
+        /// <summary>
+        /// Timer event
+        /// </summary>
+        private void timer_TimedEvent(System.Object source, System.Timers.ElapsedEventArgs e)
+        {
+            timer.Stop();
+
+            // if still installing => get out
+            if (p_installing == true)
+            {
+                bgw.CancelAsync();
+                p_installing = false;
+                if (InstallTimeoutHandler != null)
+                {
+                    InstallTimeoutHandler(source, e);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Start
+        /// </summary>
+        public void StartInstall()
+        {
+            if (p_installing == false)
+            {
+                this.bgw_cancelled = false;
+                this.p_installing = true;
+                timer.Start();
+                this.bgw.RunWorkerAsync();
+            }
+            else
+            {
+                throw new QuanoRex.QuanoRexException("Already installing");
+            }
+        }
+
+        /*
+         * bgw Completed event and invoke event
+         */
+        private void bgw_RunWorkerCompleted(Object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        {
+            this.p_installing = false;
+            timer.Stop();
+
+            if (InstallCompletedHandler != null)
+            {
+                AsyncCompletedEventArgs args = new AsyncCompletedEventArgs(e.Error, bgw_cancelled, null);
+                InstallCompletedHandler(sender, args);
+            }
+            bgw_cancelled = false;
+        }
+
+        /*
+        * bgw Start install event
+        */
+        private void bgw_DoWork(Object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            try
+            {
+                Process proc1 = new Process();
+                proc1.StartInfo.FileName = InstallerFileName;
+                proc1.StartInfo.CreateNoWindow = true;
+                // MSI arguments os default managed UAC issues:        /quiet /norestart
+                if (InstallerArguments != null)
+                {
+                    String args = "";
+                    foreach (String a in InstallerArguments)
+                    {
+                        args += a;
+                        args += " ";
+                    }
+                    proc1.StartInfo.Arguments = args;
+                }
+                else
+                {
+                    proc1.StartInfo.Arguments = "/quiet /norestart";
+                }
+
+                proc1.Start();
+                proc1.WaitForExit(); // No timeout here; the timer handles it
+                e.Result = proc1.ExitCode;
+            }
+            catch (Exception ex)
+            {
+                e.Result = ex; // Return error
+                throw (ex);
+            }
+        }
+
+        /// <summary>
+        /// Only start and return process
+        /// </summary>
+        public void StartInstallProcessAndReturn()
+        {
+            try
+            {
+                Trace.WriteLine("StartInstallProcessAndReturn");
+                Process proc1 = new Process();
+                Trace.WriteLine(InstallerFileName);
+                proc1.StartInfo.FileName = InstallerFileName;
+                if (InstallerArguments != null)
+                {
+                    String args = "";
+                    foreach (String a in InstallerArguments)
+                    {
+                        args += a;
+                        args += " ";
+                    }
+                    proc1.StartInfo.Arguments = args;
+                }
+                Trace.WriteLine(proc1.StartInfo.Arguments);
+                proc1.Start();
+            }
+            catch (Exception ex)
+            {
+                throw (ex);
+            }
+        }
+
+        /// <summary>
+        /// Query if the installation is in progress
+        /// </summary>
+        /// <returns>true if in progress</returns>
+        internal bool IsInstalling()
+        {
+            return p_installing;
+        }
+
+        /// <summary>
+        /// Cancel install
+        /// </summary>
+        /// <returns>true if a running install was cancelled</returns>
+        internal bool CancelInstall()
+        {
+            bool retval = false;
+            if ((bgw != null) && (p_installing))
+            {
+                timer.Stop();
+                retval = true;
+                bgw_cancelled = true;
+                bgw.CancelAsync();
+            }
+            return retval;
+        }
+
+    }
+}
