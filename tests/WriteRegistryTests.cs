@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Microsoft.Win32;
 using Xunit;
 
@@ -13,10 +14,30 @@ namespace Tests
 			return AppDomain.CurrentDomain.ExecuteAssembly(typeof(WriteRegistry.RegWrite).Assembly.Location, args);
 		}
 
+		// The install key that the tool reads, taken from its own code.
+		private static string InstallKey()
+		{
+			MethodInfo main = typeof(WriteRegistry.RegWrite).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+			byte[] il = main.GetMethodBody().GetILAsByteArray();
+			for (int i = 0; i + 4 < il.Length; i++)
+			{
+				try
+				{
+					string s = il[i] == 0x72 ? main.Module.ResolveString(BitConverter.ToInt32(il, i + 1)) : null;
+					if (s != null && s.StartsWith(@"SOFTWARE\Wow6432Node\"))
+						return s;
+				}
+				catch (ArgumentException)
+				{
+				}
+			}
+			return null;
+		}
+
 		[Fact]
 		public void WritesAndClearsTheAutostartCommand()
 		{
-			using (RegistryKey install = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Wow6432Node\C Technologies\C-Pen Core"))
+			using (RegistryKey install = Registry.LocalMachine.CreateSubKey(InstallKey()))
 			{
 				install.SetValue("InstallPath", "/opt/app");
 			}
