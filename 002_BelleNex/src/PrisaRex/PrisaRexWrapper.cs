@@ -176,6 +176,16 @@ namespace PrisaRex
                     throw new PrisaRexInitException("Failed to set pen data callback");
                 }
 
+                // Create barcode callback
+                penBarcodeDelegate = new PenBarcodeDelegate(PenBarcodeCallback);
+                functionPtr = Marshal.GetFunctionPointerForDelegate(penBarcodeDelegate);
+                result = SetBarcodeCallbackFunc(functionPtr);
+
+                if (result != PrisaRexAPIStatus.PRISAREX_API_OK)
+                {
+                    throw new PrisaRexInitException("Failed to set barcode callback");
+                }
+
                 // Reads the serial and version only if a pen is already connected. Otherwise both
                 // values stay at the "-----" placeholder.
                 GetSerialAndVersion();//fetch pen serial and version, if pen connected
@@ -796,10 +806,6 @@ namespace PrisaRex
         private static BatteryStatusDelegate batteryStatusDelegate;
         private static CoordDelegate coordDelegate;
         private static PenDataDelegate penDataDelegate;
-        /// <summary>
-        /// This delegate holds the barcode callback. It is never assigned here, and
-        /// SetBarcodeCallbackFunc is never called, so PenBarcodeCallback is not registered.
-        /// </summary>
         private static PenBarcodeDelegate penBarcodeDelegate;
     }
 
