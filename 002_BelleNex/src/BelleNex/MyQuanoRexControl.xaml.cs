@@ -50,6 +50,9 @@ namespace BelleNex
             this.BTPairButton.Visibility = System.Windows.Visibility.Hidden;
 
             MainWindow.applicationLanguageChangeEvent += new GenDelegate(MainWindow_applicationLanguageChangeEvent);
+            MainWindow.batteryStatusEvent += new StringDelegate(MainWindow_batteryStatusEvent);
+            MainWindow.BTInitializedEvent += new GenDelegate(MainWindow_BTInitializedEvent);
+            App.TheWindow.MyPenConnectionStatus.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(myPenConnectionStatus_PropertyChanged);
 
             UpdateUITexts();
 
