@@ -1887,6 +1887,11 @@ namespace BelleNex
 
         private void NotifyLowBattery(uint remainingCapacity)
         {
+            if (trayIcon != null)
+            {
+                TextManager texMan = TextManager.GetInstance();
+                trayIcon.ShowBalloonTip(5000, texMan.GetText("TXT_LOW_BATTERY"), string.Format("{0} {1}%", texMan.GetText("APP_BATTERY_STATUS"), remainingCapacity), ToolTipIcon.Warning);
+            }
         }
 
         #region Button Event Handlers
