@@ -349,6 +349,7 @@ namespace BelleNex
             TextManager.GetInstance().SetLanguage((QuanoRex.Util.Constants.TextLanguage)CurAppSettings.ApplicationLanguage);
             AbbyyLangManager.Initialize((QuanoRex.Util.Constants.TextLanguage)CurAppSettings.ApplicationLanguage);
             UserData.SetInputLang();
+            ScanRules.GetInstance().SetScanRules(ScanRules.ScanMode.DEFAULT, CurAppSettings.ScanRulesDefault);
 
             UpdateTTSVoices();
 

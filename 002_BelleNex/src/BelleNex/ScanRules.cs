@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace BelleNex {
@@ -126,7 +127,8 @@ namespace BelleNex {
 		/// <summary>
 		/// Scans character by character, growing a buffer until any rule input appears in it. The
 		/// first matching rule in list order rewrites the buffer, which is then flushed. Example:
-		/// with ab to X, the input cab yields cX.
+		/// with ab to X, the input cab yields cX. The predefined rules set in the settings then
+		/// remove spaces, all but digits, or all but letters and digits.
 		/// </summary>
 		public String CorrectText(ScanMode mode, String inText) {
 			IList<ScanRule> ruleList = this.GetRuleList(mode);
@@ -155,7 +157,18 @@ namespace BelleNex {
 			catch (Exception) {
 				
 			}
-			return res.ToString();
+			String result = res.ToString();
+			Properties.Settings settings = Properties.Settings.Default;
+			if (settings.RuleRemoveSpace) {
+				result = result.Replace(" ", "");
+			}
+			if (settings.RuleRemoveAllButDigits) {
+				result = new String(result.Where(Char.IsDigit).ToArray());
+			}
+			if (settings.RuleRemoveAllButCharsAndDigits) {
+				result = new String(result.Where(Char.IsLetterOrDigit).ToArray());
+			}
+			return result;
 		}
 
 #region InnerClasses
