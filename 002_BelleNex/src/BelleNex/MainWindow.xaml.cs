@@ -349,6 +349,7 @@ namespace BelleNex
             TextManager.GetInstance().SetLanguage((QuanoRex.Util.Constants.TextLanguage)CurAppSettings.ApplicationLanguage);
             AbbyyLangManager.Initialize((QuanoRex.Util.Constants.TextLanguage)CurAppSettings.ApplicationLanguage);
             UserData.SetInputLang();
+            ScanRules.GetInstance().SetScanRules(ScanRules.ScanMode.DEFAULT, CurAppSettings.ScanRulesDefault);
 
             UpdateTTSVoices();
 
@@ -1887,6 +1888,11 @@ namespace BelleNex
 
         private void NotifyLowBattery(uint remainingCapacity)
         {
+            if (trayIcon != null)
+            {
+                TextManager texMan = TextManager.GetInstance();
+                trayIcon.ShowBalloonTip(5000, texMan.GetText("TXT_LOW_BATTERY"), string.Format("{0} {1}%", texMan.GetText("APP_BATTERY_STATUS"), remainingCapacity), ToolTipIcon.Warning);
+            }
         }
 
         #region Button Event Handlers
