@@ -40,20 +40,14 @@ using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using QuanoRex.Util;
 using System.Collections;
 using System.Windows.Forms.Integration;
-using RtfToFlowDocument;
 using System.Windows.Annotations;
 using System.Windows.Annotations.Storage;
 using System.Xml.Serialization;
-using FlowDocumentToRtf;
-using BelleNex.PCA.utils;
-using BelleNex.PCA;
-using BelleNex.PCA.control;
 using System.Net.Mail;
 using BelleNex.GUI_logic;
 using BelleNex.Util;
-using BelleNex.GUI;
 using Google.Apis.Translate.v2;
-using RtfDom;
+using Google.Apis.Services;
 using System.Windows.Forms;
 using MouseButtons = System.Windows.Forms.MouseButtons;
 using Image = System.Drawing.Image;
@@ -626,14 +620,13 @@ namespace BelleNex
         private String DetectSourceLanguage()
         {
             String generalDetectedLanguage = "";
-            var service = new TranslateService();
-            service.Key = GetApiKey();
+            var service = new TranslateService(new BaseClientService.Initializer { ApiKey = GetApiKey() });
 
             var input = new[] { richtextbox_selected_text };
             translate_To = this.comboBoxTTSTo.SelectionBoxItem.ToString();
             var translate = service.Translations.List(input, translate_To);
 
-            var existingTranslation = translate.Fetch();
+            var existingTranslation = translate.Execute();
 
             if (existingTranslation.Translations != null && existingTranslation.Translations.Count > 0)
             {
