@@ -91,29 +91,29 @@ namespace JalriNixStarter
         {
             if (CurAppSettings != null)
             {
-                if (CurAppSettings.ApplicationLanguage == (int)QuanoRex.Util.Constants.TextLanguage.LANG_AUTO)
+                if (CurAppSettings.ApplicationLanguage == 1)//Default
                 {
                     System.Globalization.CultureInfo culInfo1 = System.Windows.Input.InputLanguageManager.Current.CurrentInputLanguage;
                     switch (culInfo1.TwoLetterISOLanguageName)
                     {
                         case "sv":
-                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.LANG_SWE;
+                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.sv;
                             break;
                         case "de":
-                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.LANG_GER;
+                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.de;
                             break;
                         case "es":
-                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.LANG_SPA;
+                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.es;
                             break;
                         case "fr":
-                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.LANG_FRE;
+                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.fr;
                             break;
                         case "it":
-                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.LANG_ITA;
+                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.it;
                             break;
                         default:
                             // default to English
-                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.LANG_ENG;
+                            CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.en;
                             break;
                     }
                 }

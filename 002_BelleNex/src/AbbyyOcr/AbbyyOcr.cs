@@ -56,7 +56,7 @@ namespace AbbyyOcr
 	    GenDelegate dlg = delegate()
 		{
 		    AbbyyOcrAPIStatus status = Int_InitializeAbbyyOcr();
-		    if (status != AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok)
+		    if (status != AbbyyOcrAPIStatus.ABBYYOCR_API_OK)
 		    {
 			exceptionOccurred = true;
 		    }
@@ -84,7 +84,7 @@ namespace AbbyyOcr
 	    GenDelegate dlg = delegate()
 		{
 		    AbbyyOcrAPIStatus status = Int_UnInitializeAbbyyOcr();
-		    if (status != AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok)
+		    if (status != AbbyyOcrAPIStatus.ABBYYOCR_API_OK)
 		    {
 			exceptionOccurred = true;
 		    }
@@ -115,7 +115,7 @@ namespace AbbyyOcr
 			{
 			    AbbyyOcrAPIStatus status = Int_SetOcrReadingLanguage(language);
 
-			    if (status != AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok)
+			    if (status != AbbyyOcrAPIStatus.ABBYYOCR_API_OK)
 			    {
 				exceptionOccurred = true;
 			    }
@@ -159,7 +159,7 @@ namespace AbbyyOcr
 
 			IntPtr txtPtr = IntPtr.Zero;
 			status = Int_AbbyyRecognizeImageOverload("init.bmp", ref txtPtr, true);
-			if (status == AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok) retVal = true;
+			if (status == AbbyyOcrAPIStatus.ABBYYOCR_API_OK) retVal = true;
 		    }
 		    catch
 		    {
@@ -186,7 +186,7 @@ namespace AbbyyOcr
 
 		    IntPtr txtPtr = IntPtr.Zero;
 		    status = Int_WAbbyyRecognizeImage(path, ref txtPtr);
-		    if (status == AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok)
+		    if (status == AbbyyOcrAPIStatus.ABBYYOCR_API_OK)
 		    {
 			// The flag is only checked after the dispatcher call returns, so the lines below still
 			// run with a zero pointer. PtrToStringUni returns null for IntPtr.Zero, and
@@ -248,7 +248,7 @@ namespace AbbyyOcr
 	{
 	    try
 	    {
-		if (Int_SetAbbyyOcrAPILogLevel(logLevel) == AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok)
+		if (Int_SetAbbyyOcrAPILogLevel(logLevel) == AbbyyOcrAPIStatus.ABBYYOCR_API_OK)
 		{
 		    return true;
 		}
@@ -270,7 +270,7 @@ namespace AbbyyOcr
 	{
 	    try
 	    {
-		if (Int_SetFREnginePath(path) == AbbyyOcrAPIStatus.AbbyyOcrAPIStatus_Ok)
+		if (Int_SetFREnginePath(path) == AbbyyOcrAPIStatus.ABBYYOCR_API_OK)
 		{
 		    return true;
 		}

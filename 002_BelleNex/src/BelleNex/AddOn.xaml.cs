@@ -97,7 +97,7 @@ namespace BelleNex
                         });
                         t1.Start();
                         
-                        long newversion = appObj.Version;
+                        string newversion = appObj.Version;
                         TextManager texts = TextManager.GetInstance();
 
                         System.Diagnostics.Process pc = new System.Diagnostics.Process();

@@ -25,7 +25,7 @@ using BelleNex.Util;
 using MessageBox = System.Windows.Forms.MessageBox;
 using Cursor = System.Windows.Input.Cursor;
 using MessageBoxButton = System.Windows.MessageBoxButton;
-using QuanoRexMessageBox = BelleNex.Util.QuanoRexMessageBox;
+using QuanoRexMessageBox = QuanoRex.Util.QuanoRexMessageBox;
 using QuanoRexDefaultSettings = BelleNex.Properties.Settings;
 using System.ComponentModel;
 
@@ -864,7 +864,7 @@ namespace BelleNex
             return updated;
         }
 
-        private void AddAddOnDropDownItems(AddOn addOn, ToolStripMenuItem parentItem, String contentDownloadUrl)
+        private void AddAddOnDropDownItems(QuanoRex.Util.AddOn addOn, ToolStripMenuItem parentItem, String contentDownloadUrl)
         {
             parentItem.DropDownItems.Clear();
 
@@ -954,12 +954,12 @@ namespace BelleNex
         }
         private void AddTranslateDropDownItems(ToolStripMenuItem parentItem)
         {
-            AddOn addOn = new AddOn("TRANSLATE");
+            QuanoRex.Util.AddOn addOn = new QuanoRex.Util.AddOn("TRANSLATE");
             AddAddOnDropDownItems(addOn, parentItem, null);
         }
         private void AddMagnifierDropDownItems(ToolStripMenuItem parentItem)
         {
-            AddOn addOn = new AddOn("MAGNIFIER");
+            QuanoRex.Util.AddOn addOn = new QuanoRex.Util.AddOn("MAGNIFIER");
 
             AddAddOnDropDownItems(addOn, parentItem, null);
         }
@@ -2445,7 +2445,7 @@ namespace BelleNex
             {
                 statusTmp = PrisaRex.PenBTStatus.PRISAREX_NO_BT;
                 var result = PrisaRex.PrisaRexWrapper.GetPenBTStatus(ref statusTmp);
-                if (result != PrisaRex.PrisaRexInitResults.PRISAREXINIT_RESULT_SUCCESS)
+                if (result != PrisaRex.PrisaRexAPIStatus.PRISAREX_API_OK)
                 {
                     return false;
                 }

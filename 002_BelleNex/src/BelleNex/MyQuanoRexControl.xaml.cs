@@ -347,7 +347,7 @@ namespace BelleNex
         {
             TextManager tm = TextManager.GetInstance();
             // check registry for autostart
-            String regAutostart = Util.GetRegistryKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", "PrisaRex");
+            String regAutostart = QuanoRex.Util.Util.GetRegistryKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", "PrisaRex");
             this.AutostartCheckBox.Content = tm.GetText("MYCPEN_AUTOSTART_ENABLED");
             if (regAutostart != null && regAutostart.Length > 0)
             {
@@ -372,12 +372,12 @@ namespace BelleNex
             if (this.AutostartCheckBox.IsChecked.HasValue && (bool)this.AutostartCheckBox.IsChecked)
             {
                 DirectoryInfo thisExeDir = Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                string filename = thisExeDir.FullName + Path.DirectorySeparatorChar + "JalriNix.exe";
-                Util.WriteRegistryKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", "PrisaRex", filename);
+                string filename = thisExeDir.FullName + System.IO.Path.DirectorySeparatorChar + "JalriNix.exe";
+                QuanoRex.Util.Util.WriteRegistryKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", "PrisaRex", filename);
             }
             else
             {
-                Util.DeleteRegistryKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", "PrisaRex");
+                QuanoRex.Util.Util.DeleteRegistryKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", "PrisaRex");
             }
         }
 
@@ -414,7 +414,7 @@ namespace BelleNex
                     try
                     {
                         System.Diagnostics.Process cpsa = new System.Diagnostics.Process();
-                        cpsa.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + Path.DirectorySeparatorChar + "JalriNixStarter.exe";
+                        cpsa.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + System.IO.Path.DirectorySeparatorChar + "JalriNixStarter.exe";
                         cpsa.Start();
                     }
                     catch (Exception ex)
@@ -449,7 +449,7 @@ namespace BelleNex
                 try
                 {
                     System.Diagnostics.Process cpsa = new System.Diagnostics.Process();
-                    cpsa.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + Path.DirectorySeparatorChar + "JalriNixStarter.exe";
+                    cpsa.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + System.IO.Path.DirectorySeparatorChar + "JalriNixStarter.exe";
                     cpsa.Start();
                 }
                 catch (Exception ex)

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Google;
 using System.Net;
 using System.IO;
 using System.Diagnostics;
@@ -94,9 +93,39 @@ namespace QuanoRex
 
 namespace QuanoRex.Util
 {
-    //Factory class for creating message boxes
-    public class QuanoRexMessageBox
+    //Factory class for creating message boxes; an instance is a dialog with two buttons
+    public class QuanoRexMessageBox : Window
     {
+        public enum Type { YESNO, OKCANCEL }
+        public enum ResultType { YES, NO, OK, CANCEL }
+
+        /// <summary>The clicked button; NO or CANCEL when the dialog is closed without one.</summary>
+        public ResultType Result { get; private set; }
+
+        public QuanoRexMessageBox(Type type, string message, string caption)
+        {
+            bool yesNo = type == Type.YESNO;
+            Title = caption;
+            SizeToContent = SizeToContent.WidthAndHeight;
+            ResizeMode = ResizeMode.NoResize;
+            WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            Result = yesNo ? ResultType.NO : ResultType.CANCEL;
+            StackPanel buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
+            buttons.Children.Add(NewButton(yesNo ? "Yes" : "OK", yesNo ? ResultType.YES : ResultType.OK, true));
+            buttons.Children.Add(NewButton(yesNo ? "No" : "Cancel", Result, false));
+            StackPanel panel = new StackPanel { Margin = new Thickness(12) };
+            panel.Children.Add(new TextBlock { Text = message, TextWrapping = TextWrapping.Wrap, MaxWidth = 400, Margin = new Thickness(0, 0, 0, 12) });
+            panel.Children.Add(buttons);
+            Content = panel;
+        }
+
+        private System.Windows.Controls.Button NewButton(string text, ResultType result, bool isDefault)
+        {
+            System.Windows.Controls.Button button = new System.Windows.Controls.Button { Content = text, MinWidth = 75, Margin = new Thickness(6, 0, 0, 0), IsDefault = isDefault, IsCancel = !isDefault };
+            button.Click += delegate { Result = result; DialogResult = isDefault; };
+            return button;
+        }
+
         public static void Show(Window win, string text)
         {
             System.Windows.MessageBox.Show(win, text, "C-Pen Core Message", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -216,6 +245,8 @@ namespace QuanoRex.Util
     {
         public const int HWND_BROADCAST = 0xFFFF;
         public const int SW_SHOWNORMAL = 1;
+        public const int GWL_EXSTYLE = (int)GetWindowLongFields.GWL_EXSTYLE;
+        public const int WS_EX_TOOLWINDOW = (int)ExtendedWindowStyles.WS_EX_TOOLWINDOW;
 
         [Flags]
         public enum ExtendedWindowStyles

@@ -12,17 +12,9 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Forms;
-using TXDocumentServer;
-using TXTextControl;
 using System.Runtime.Serialization.Json;
 using SVOX;
-using BelleNex.HttpUtils;
-using BelleNex.ProductManagement;
-using BelleNex.Languages;
 using System.Web;
-using Google.Apis.Translate.v2;
-using Google.Apis.Translate.v2.Data;
-using Google.Apis.Services;
 
 #if TXTEXTCONTROL17
 using System.Drawing.Printing;

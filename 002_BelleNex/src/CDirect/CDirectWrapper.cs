@@ -18,7 +18,7 @@ namespace CDirect
             // used.
             CDirectAPIStatus res = InitializeCDirect("1.0.5.26");
 
-            if (res != CDirectAPIStatus.Success)
+            if (res != CDirectAPIStatus.CDIRECT_API_OK)
             {
                 throw new QuanoRex.QuanoRexException("Failed to initialize CDirect dll");
             }
@@ -32,7 +32,7 @@ namespace CDirect
         {
             // Native failures are turned into exceptions, so callers must handle QuanoRexException
             // and not check a return value.
-            if (WSendTextToCursor(textToSend) != CDirectAPIStatus.Success)
+            if (WSendTextToCursor(textToSend) != CDirectAPIStatus.CDIRECT_API_OK)
             {
                 throw new QuanoRex.QuanoRexException("Failed to send text to cursor");
             }

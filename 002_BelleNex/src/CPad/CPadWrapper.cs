@@ -95,13 +95,13 @@ namespace CPad
         #endregion
 
         /// <summary>
-        /// Sends the fixed version string to the driver. Any status other than SUCCESS throws, so
+        /// Sends the fixed version string to the driver. Any status other than CPAD_API_OK throws, so
         /// callers must be ready for QuanoRexException before using the other entries.
         /// </summary>
         public static void Initialize()
         {
             CPadPadAPIStatus status = InitializeCPad("1.0.1.3");
-            if (status != CPadPadAPIStatus.SUCCESS)
+            if (status != CPadPadAPIStatus.CPAD_API_OK)
             {
                 throw new QuanoRexException("Failed to initialize QuanoRexMousePad dll");
             }

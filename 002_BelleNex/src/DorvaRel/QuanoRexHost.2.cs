@@ -22,15 +22,8 @@ namespace DorvaRel
     }
 
     /// <summary>
-    /// The button id is a long here but an int in the plugin callback.
-    /// </summary>
-    internal delegate void ActiveButtonDelegate(long buttonId);
-    /// <summary>
     /// The up value is a byte flag for release rather than press, as it comes from the pen.
     /// </summary>
     internal delegate void ButtonClickDelegate(byte buttonId, byte up);
     internal delegate void InitDelegate(bool success);
-    internal delegate void MousePadDelegate();
-    internal delegate void NewTextDelegate(string newText);
-    internal delegate void PenConnectionDelegate(PenConnectionStatus penStatus);
 }

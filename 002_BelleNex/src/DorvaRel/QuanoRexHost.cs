@@ -283,7 +283,7 @@ namespace DorvaRel
             int penModel = 0;
             try
             {
-                if (PrisaRex.PrisaRexWrapper.IsPenPresent(out penModel) == (int)PrisaRexErrors.PRISAREX_NO_ERRORS)
+                if (PrisaRex.PrisaRexWrapper.IsPenPresent(out penModel) == PrisaRexAPIStatus.PRISAREX_API_OK)
                 {
                     //Has BT
                     return penModel == (int) QuanoRex.Util.Constants.PenModel.QUANOREX_3_0_PID
@@ -309,7 +309,7 @@ namespace DorvaRel
             try
             {
                 int penModel = 0;
-                if (PrisaRex.PrisaRexWrapper.IsPenPresent(out penModel) == (int)PrisaRexErrors.PRISAREX_NO_ERRORS)
+                if (PrisaRex.PrisaRexWrapper.IsPenPresent(out penModel) == PrisaRexAPIStatus.PRISAREX_API_OK)
                 {
                     retVal = PenModelDictionary[(Constants.PenModel)penModel];
                 }
@@ -389,7 +389,7 @@ namespace DorvaRel
         //Initialize Bluetooth support
         public bool InitBTSupport()
         {
-            if (PrisaRexWrapper.InitializeBTPenSupport() != (int)PrisaRex.PrisaRexErrors.PRISAREX_NO_ERRORS)
+            if (PrisaRexWrapper.InitializeBTPenSupport() != PrisaRexAPIStatus.PRISAREX_API_OK)
                 return false;
 
             return true; //Success as default
@@ -419,12 +419,12 @@ namespace DorvaRel
             {
                 int padsInRange = 0;
                 /*Search for pens in range - blocking call*/
-                if (PrisaRexWrapper.PerformInquiry(false /*alwaysAsk*/, ref padsInRange) != (int)PrisaRexErrors.PRISAREX_NO_ERRORS)
+                if (PrisaRexWrapper.PerformInquiry(false /*alwaysAsk*/, ref padsInRange) != PrisaRexAPIStatus.PRISAREX_API_OK)
                     return false;
                 for (int i = 0; i < padsInRange; i++)
                 {
                     ulong padAddr = 0;
-                    if (PrisaRexWrapper.GetBTPenAddress(i, out padAddr) != (int)PrisaRexErrors.PRISAREX_NO_ERRORS)
+                    if (PrisaRexWrapper.GetBTPenAddress(i, out padAddr) != PrisaRexAPIStatus.PRISAREX_API_OK)
                         return false;
                     btPensInRange.Add(padAddr);
                 }
@@ -438,7 +438,7 @@ namespace DorvaRel
         {
             try
             {
-                if (PrisaRexWrapper.PairBTPen(btaddr, pin) != (int)PrisaRexErrors.PRISAREX_NO_ERRORS)
+                if (PrisaRexWrapper.PairBTPen(btaddr, pin) != PrisaRexAPIStatus.PRISAREX_API_OK)
                     return false;
             }
             catch (QuanoRexException) { throw; }
@@ -757,7 +757,7 @@ namespace DorvaRel
         {
             double Xout = -99.9, Yout = -99.9;
             //Map coordinates read from pen to coordinates of computer screen
-            if ((int)CPadWrapper.GetCoordinate(X, Xfrac, Y, Yfrac, ref Xout, ref Yout) != (int)CPadAPIErrors.CPAD_NO_ERRORS)
+            if ((int)CPadWrapper.GetCoordinate(X, Xfrac, Y, Yfrac, ref Xout, ref Yout) != (int)CPadPadAPIStatus.CPAD_API_OK)
             {
                 return;
             }
@@ -895,7 +895,7 @@ namespace DorvaRel
                 int penModel = 0;
                 // If the core reports no pen, or model 0, despite a media connect, all flags are
                 // cleared and Bluetooth support is restarted from scratch.
-                if (PrisaRex.PrisaRexWrapper.IsPenPresent(out penModel) != (int)PrisaRexErrors.PRISAREX_NO_ERRORS || penModel == 0)
+                if (PrisaRex.PrisaRexWrapper.IsPenPresent(out penModel) != PrisaRexAPIStatus.PRISAREX_API_OK || penModel == 0)
                 {
                     //Pen not connected
                     penConnectionStatus.PenConnected = false;

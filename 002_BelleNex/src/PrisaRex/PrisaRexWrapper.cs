@@ -1,6 +1,6 @@
 using QuanoRex;
 using QuanoRex.Util;
-using QuanoRex.Util.ReadMode;
+using static QuanoRex.Util.ReadMode;
 using BelleNex;
 using System;
 using System.IO;
@@ -409,7 +409,7 @@ namespace PrisaRex
 
             // Only a scan with no error is read as a barcode. Any other error code is reported
             // through the scan fail event, and no string is produced.
-            if (error == PrisaRexScanError.CPCME_NONE)
+            if (error == PrisaRexScanError.PRISAREX_SCAN_NO_ERROR)
             {
                 try
                 {
@@ -495,7 +495,7 @@ namespace PrisaRex
 
                 try
                 {
-                    if (error == PrisaRexScanError.CPCME_NONE)
+                    if (error == PrisaRexScanError.PRISAREX_SCAN_NO_ERROR)
                     {
                         size = 0;
                         Trace.WriteLine("2");

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
-using BelleNex.GUI_logic.Settings;
+using static BelleNex.GUI_logic.Settings;
 using QuanoRex.Util;
 
 namespace BelleNex.Util
