@@ -1655,6 +1655,12 @@ namespace BelleNex
                 SetVisibilityCollapsed();
                 this.ProfileManagerCtrl.Visibility = System.Windows.Visibility.Visible;
                 this.ProfileManagerCtrl.ShowProfileTab(profilePageName);
+                this.Show();
+                if (this.WindowState == WindowState.Minimized)
+                {
+                    this.WindowState = WindowState.Normal;
+                }
+                this.Activate();
             }
         }
 
