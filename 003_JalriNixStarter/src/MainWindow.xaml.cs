@@ -24,6 +24,8 @@ using System.Windows.Threading;
 
 namespace JalriNixStarter
 {
+    delegate void GenDelegate();
+
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
