@@ -205,7 +205,7 @@ namespace DorvaRel
 		{
 			// The log path is set before any module is initialized, so the first core messages go
 			// to this folder.
-			PrisaRexWrapper.SetPrisaRexLogPath(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\C-Pen\\JalriNix");
+			PrisaRexWrapper.SetPrisaRexLogPath(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Northwind Devices\\JalriNix");
 			try
 			{
 				//create FR and OCR engines
