@@ -73,6 +73,8 @@ def count(counter):
 
 
 class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"  # answers "Expect: 100-continue" at once
+
     def answer(self, body, content_type="text/xml; charset=ISO-8859-1", code=200):
         self.send_response(code)
         self.send_header("Content-Type", content_type)
