@@ -3,6 +3,9 @@ using System.Reflection;
 using Microsoft.Win32;
 using Xunit;
 
+// The jobs share singletons and settings, so the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	public class WriteRegistryTests
