@@ -37,8 +37,8 @@ namespace Tests
 			AbbyyLangManager.Initialize(Constants.TextLanguage.en);
 			AbbyyLangManager m = AbbyyLangManager.GetInstance();
 			Assert.Equal(-1, m.GetAbbyyIntId("NoSuchLanguage"));
-			Assert.Equal("", m.GetAbbyyLang(179));
-			Assert.Equal("OCR_ABBYY7_LANGUAGE_179", m.GetDisplayLang(179));
+			Assert.Equal("", m.GetAbbyyLang(35));
+			Assert.Equal("OCR_ABBYY7_LANGUAGE_35", m.GetDisplayLang(35));
 		}
 
 		[Fact]
