@@ -67,6 +67,7 @@ namespace JalriNixStarter
             installer.InstallTimeoutHandler += new System.Timers.ElapsedEventHandler(installer_InstallTimeout);
 
             this.Visibility = System.Windows.Visibility.Hidden;
+            StartupCheck();
         }
         #endregion
 
@@ -143,11 +144,6 @@ namespace JalriNixStarter
             CurAppSettings.Save();
         }
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            StartupCheck();
-        }
-
         /// <summary>
         /// Do a startup/init check of parameters and check if we should/can
         /// start the application directly or show StarterApp dialog
@@ -159,11 +155,10 @@ namespace JalriNixStarter
                 commObj.BaseWebPage = Properties.Settings.Default.QuanoRexBaseUrl;
             }
 
+            checkVer.IsChecked = Properties.Settings.Default.checkVer;
             bool didApply = this.CheckAndHandleCommandLineArgs(); // If true => download&install
             if (!didApply)
             {
-                checkVer.IsChecked = Properties.Settings.Default.checkVer;
-
                 // Check if PrisaRex version is in sync with latest published, else show the starter dialog
                 if (Properties.Settings.Default.checkVer == true)
                 {
