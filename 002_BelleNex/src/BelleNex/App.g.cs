@@ -280,11 +280,7 @@ namespace BelleNex {
         
         private void si_windowToFrontEvent() {
             GenDelegate d = delegate {
-                appMainWindow.Show();
-                if (appMainWindow.WindowState == WindowState.Minimized) {
-                    appMainWindow.WindowState = WindowState.Normal;
-                }
-                appMainWindow.Activate();
+                appMainWindow.ShowSettingsWindow();
                 SetForegroundWindow(new System.Windows.Interop.WindowInteropHelper(appMainWindow).Handle);
             };
             appMainWindow.Dispatcher.BeginInvoke(d, System.Windows.Threading.DispatcherPriority.Normal);

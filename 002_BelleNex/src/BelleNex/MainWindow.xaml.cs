@@ -411,15 +411,19 @@ namespace BelleNex
 
         private void quanorexButtonTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (this.quanorexButtonDoubleClick)
+            GenDelegate d = delegate
             {
-                this.HandleButtonDoubleClick();
-            }
-            else
-            {
-                this.HandleButtonSingleClick();
-            }
-            this.quanorexButtonDoubleClick = false;
+                if (this.quanorexButtonDoubleClick)
+                {
+                    this.HandleButtonDoubleClick();
+                }
+                else
+                {
+                    this.HandleButtonSingleClick();
+                }
+                this.quanorexButtonDoubleClick = false;
+            };
+            this.Dispatcher.BeginInvoke(d, DispatcherPriority.Send);
         }
 
         private void HandleButtonSingleClick()
@@ -699,7 +703,7 @@ namespace BelleNex
 
         void trayIcon_DoubleClick(object sender, EventArgs e)
         {
-            bool isInit = MainWindow.quanorexHost.IsInitialized;
+            this.ShowSettingsWindow();
         }
 
         void ProfileManager_profileListChangeEvent(List<QuanoRexProfileSettings> availibleProfiles)
@@ -1461,7 +1465,8 @@ namespace BelleNex
                     var profileSetting = ProfileManager.Instance().LoadProfile("default");
                     if (profileSetting != null)
                     {
-                        profileSetting.AbbyyReadingLangs.AddRange(tmpList);
+                        tmpList.InsertRange(0, profileSetting.AbbyyReadingLangs);
+                        profileSetting.AbbyyReadingLangs = tmpList;
                     }
                 }
 
@@ -1656,12 +1661,7 @@ namespace BelleNex
                 SetVisibilityCollapsed();
                 this.ProfileManagerCtrl.Visibility = System.Windows.Visibility.Visible;
                 this.ProfileManagerCtrl.ShowProfileTab(profilePageName);
-                this.Show();
-                if (this.WindowState == WindowState.Minimized)
-                {
-                    this.WindowState = WindowState.Normal;
-                }
-                this.Activate();
+                this.ShowSettingsWindow();
             }
         }
 
@@ -2227,6 +2227,19 @@ namespace BelleNex
         {
             SetVisibilityCollapsed();
             this.AboutCtrl.Visibility = System.Windows.Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Show the settings window, restore it if minimized and bring it to the front
+        /// </summary>
+        public void ShowSettingsWindow()
+        {
+            this.Show();
+            if (this.WindowState == WindowState.Minimized)
+            {
+                this.WindowState = WindowState.Normal;
+            }
+            this.Activate();
         }
 
         private void SetVisibilityCollapsed()
@@ -3089,6 +3102,7 @@ namespace BelleNex
                             break;
                         case CPadActiveButtons.SETTINGS:
                             this.ProfilesMenuBtn_Click(null, null);
+                            this.ShowSettingsWindow();
                             break;
                         case CPadActiveButtons.CUT:
                             UInt16 key_x = (UInt16)System.Convert.ToInt32('X');
@@ -3369,10 +3383,6 @@ namespace BelleNex
 
                         dbg_msg.trace("QuanoRexHost_newTextEvent");
 
-                        if (MainWindow.CurAppSettings.UseScanRules)
-                        {
-                            newText = ScanRules.GetInstance().CorrectText(ScanRules.ScanMode.DEFAULT, newText);
-                        }
                         if (this.PluginService.NumClients > 0)
                         {
                             dbg_msg.trace("QuanoRexHost_newTextEvent - 4");
@@ -3465,6 +3475,10 @@ namespace BelleNex
             }
             dbg_msg.trace("PreProcessText: processed=" + removedTrailingHyphen);
 
+            if (MainWindow.CurAppSettings.UseScanRules)
+            {
+                text = ScanRules.GetInstance().CorrectText(ScanRules.ScanMode.DEFAULT, text);
+            }
             if (!removedTrailingHyphen)
             {
                 text = AppendToText(text);

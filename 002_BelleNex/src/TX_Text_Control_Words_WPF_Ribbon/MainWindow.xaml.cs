@@ -81,7 +81,7 @@ namespace TX_Text_Control_Words_WPF_Ribbon
             TextManager tm = TextManager.GetInstance();
             Title = string.IsNullOrEmpty(fileHandler.FileName) ? ProductName : ProductName + " - " + Path.GetFileName(fileHandler.FileName);
             groupTTS.Header = tm.GetText("TXT_TTS_TTS");
-            comboBoxVoice.Label = tm.GetText("TXT_TTS_CHOOSE_VOICE");
+            comboBoxVoice.Label = tm.GetText("TXT_TTS_SELECT_VOICES_BTN");
             groupOCR.Header = tm.GetText("OCRSET_SELOCRLANG");
             comboBoxTextSeparator.Label = tm.GetText("SCANSET_TEXTSTROKESEP");
             comboBoxFunctionButton.Label = tm.GetText("SCANSET_FNBTN");

@@ -97,16 +97,16 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
 
         public void SetTTSVoice(string voice)
         {
-            // Only the exact strings "Quiet" and "Download more voices" are recognized here; other
+            // The quiet and download texts of GetAvailabeLanguages are recognized here; other
             // text is treated as a voice name.
-            if (voice.Equals("Quiet"))
+            if (voice.Equals(TextManager.GetInstance().GetText("TXT_TTS_QUIET")))
             {
                 BelleNex.GUI_logic.Settings.CurAppSettings.TtsEnabledGlobal = false;
                 // "-1" marks that no global voice is selected.
                 BelleNex.GUI_logic.Settings.CurAppSettings.TtsVoiceGlobal = "-1";
                 App.TheWindow.GlobalTTSVoice = null;
             
-            }else if (voice.Equals("Download more voices"))
+            }else if (voice.Equals(TextManager.GetInstance().GetText("TXT_TTS_DOWNLOAD_VOICES_BTN")))
             {
                 System.Diagnostics.Process.Start(BelleNex.GUI_logic.Settings.CurAppSettings.QuanoRexBaseUrl + @"/software/voices/");
             
