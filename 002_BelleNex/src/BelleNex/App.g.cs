@@ -46,9 +46,11 @@ namespace BelleNex {
             }
         }
         protected override void OnStartup(System.Windows.StartupEventArgs e) {
+            base.OnStartup(e);
             foreach (String arg in e.Args) {
                 if (arg.Equals("noGUI")) {
                     showGUI = false;
+                    break;
                 }
                 else {
                     showGUI = true;
@@ -137,6 +139,7 @@ namespace BelleNex {
                         String caption = QuanoRex.Util.TextManager.GetInstance().GetText("TXT_ERR_MSG_CAPTION");
                         System.Windows.MessageBox.Show(alreadycurrentuse, caption);
                         System.Windows.Application.Current.Shutdown();
+                        return;
                     }
                     
                     try {
@@ -190,6 +193,7 @@ namespace BelleNex {
             }
             catch (System.Exception startupException) {
                 System.Windows.MessageBox.Show(startupException.Message);
+                this.Shutdown(-1);
             }
         }
         
