@@ -125,6 +125,7 @@ namespace BelleNex
         private bool ignoreScan = false;
         private static System.Threading.Mutex scanMutex = new System.Threading.Mutex();
         private static object InitBTlocker = new object();
+        private static object StartInitBTlocker = new object();
         private bool LowBatteryStatusShownOnce = false;
         private bool quietShutDown = false;
         private bool askToStartAddOn = false;
@@ -639,7 +640,6 @@ namespace BelleNex
 
             AboutBtn.Content = textMan.GetText("MAIN_WIN_ABOUT_BTN");
             Title = TextManager.GetInstance().GetText("TXT_APP_NAME");
-            Title = "C-Pen Core Application Jordan Test";
         }
         #endregion
 
@@ -1943,7 +1943,7 @@ namespace BelleNex
                     {
                         string currentPrisaRexVersion = objApp.Version;
 
-                        if (testPrisaRexVersion.CompareTo(currentPrisaRexVersion) < 0)
+                        if (new System.Version(testPrisaRexVersion).CompareTo(new System.Version(currentPrisaRexVersion)) < 0)
                         {
                             TextManager texMan = TextManager.GetInstance();
                             String newVersionExistsInstallQuestion = texMan.GetText("APP_NEW_VERSION_EXISTS_INSTALL_QUESTION");
@@ -2582,7 +2582,6 @@ namespace BelleNex
                     }
 
                     ReadMode.QuanoRexReadingMode mode_ = profile.PenReadMode.Mode;
-                    mode_ = ReadMode.QuanoRexReadingMode.TEXTANDDIGITS;
 
                     switch (mode_)
                     {
@@ -2992,7 +2991,7 @@ namespace BelleNex
             }
             finally
             {
-                if (MainWindow.BTInitializedEvent != null){MainWindow.BTInitializedEvent();}
+                if (MainWindow.BTInitializedEvent != null && !this.BtInitialized){MainWindow.BTInitializedEvent();}
             }
 
             btInitThreadStop.Set();
@@ -3003,13 +3002,16 @@ namespace BelleNex
         private void StartInitBTThread()
         {
             dbg_msg.trace("StartInitBTThread() - stopBTInitThread = " + stopBTInitThread);
-            if (stopBTInitThread)
+            lock (StartInitBTlocker)
             {
-                dbg_msg.trace("Starting InitBTThread");
-                stopBTInitThread = false;
-                ThreadStart ts = new ThreadStart(InitBTThread);
-                Thread t = new Thread(ts);
-                t.Start();
+                if (stopBTInitThread)
+                {
+                    dbg_msg.trace("Starting InitBTThread");
+                    stopBTInitThread = false;
+                    ThreadStart ts = new ThreadStart(InitBTThread);
+                    Thread t = new Thread(ts);
+                    t.Start();
+                }
             }
         }
         #endregion Event Handlers
