@@ -81,15 +81,15 @@ namespace TX_Text_Control_Words_WPF_Ribbon
       }
     }
     /// <summary>
-    /// Several results point past the five filter entries (6, 7, 8). Some are also not inverse to
-    /// the mapping above: PlainText gives 7 rather than 5, and PDF gives 5, which is the txt entry.
+    /// AdobePDFA and CascadingStyleSheet point past the five filter entries (6, 8), and HTMLFormat
+    /// gives 2, the doc entry.
     /// </summary>
     private int StreamTypeToFilterIndex(StreamType streamType)
     {
       switch (streamType)
       {
         case StreamType.AdobePDF:
-          return 5;
+          return 4;
         case StreamType.AdobePDFA:
           return 6;
         case StreamType.HTMLFormat:
@@ -99,7 +99,7 @@ namespace TX_Text_Control_Words_WPF_Ribbon
         case StreamType.InternalUnicodeFormat:
           return 2;
         case StreamType.PlainText:
-          return 7;
+          return 5;
         case StreamType.RichTextFormat:
           return 3;
         case StreamType.WordprocessingML:
