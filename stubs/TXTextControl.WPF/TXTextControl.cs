@@ -87,8 +87,15 @@ namespace TXTextControl
 	/// <summary>A link to a target in this document, written as a Hyperlink to "#TargetName".</summary>
 	public class DocumentLink : LinkBase
 	{
-		public DocumentLink(string text, DocumentTarget target) : base(text) { DocumentTarget = target; }
-		public DocumentTarget DocumentTarget { get; private set; }
+		private DocumentTarget target;
+		public DocumentLink(string text, DocumentTarget target) : base(text) { this.target = target; }
+
+		/// <summary>Setting null leaves the link pointing where it did.</summary>
+		public DocumentTarget DocumentTarget
+		{
+			get { return target; }
+			set { target = value; if (Element != null && value != null) Element.NavigateUri = ToUri("#" + value.TargetName); }
+		}
 	}
 
 	public class DocumentTargetCollection : Collection<DocumentTarget>

@@ -54,12 +54,14 @@ namespace TX_Text_Control_Words_WPF_Ribbon
         private void buttonOK_Click(object sender, RoutedEventArgs e)
         {
             HypertextLink selectedHl = null;
+            DocumentLink selectedDLink = null;
 
             try
             {
-                // A null result means no hyperlink at the selection, so the dialog inserts instead
-                // of editing. An exception aborts the dialog and leaves it open.
+                // Null results mean no link at the selection, so the dialog inserts instead of
+                // editing. An exception aborts the dialog and leaves it open.
                 selectedHl = TextControlMain.HypertextLinks.GetItem();
+                selectedDLink = TextControlMain.DocumentLinks.GetItem();
             }
             catch (Exception ex)
             {
@@ -82,7 +84,7 @@ namespace TX_Text_Control_Words_WPF_Ribbon
                 isExternal = true;
             }
 
-            if (selectedHl == null)
+            if (selectedHl == null && selectedDLink == null)
             {
                 // insert mode				
                 if (isExternal)
@@ -102,11 +104,17 @@ namespace TX_Text_Control_Words_WPF_Ribbon
                     TextControlMain.DocumentLinks.Add(linkedField);
                 }
             }
-            else
+            else if (selectedHl != null)
             {
                 // edit hyperlink
                 selectedHl.Text = textBoxLinkedText.Text;
                 selectedHl.Target = textBoxLinkTarget.Text;
+            }
+            else
+            {
+                // edit document link
+                selectedDLink.Text = textBoxLinkedText.Text;
+                selectedDLink.DocumentTarget = TextControlMain.DocumentTargets.GetItem(this.GetTargetID(TextControlMain, textBoxLinkTarget.Text));
             }
 
             DialogResult = true;
