@@ -465,7 +465,7 @@ namespace BelleNex
         private void RichTextBox_SelectionChanged(object sender, RoutedEventArgs e)
         {
             this.UpdateVisualState();
-            richtextbox_selected_text = rtfEdit.Rtf;
+            richtextbox_selected_text = rtfEdit.SelectedText;
         }
 
 
@@ -581,17 +581,29 @@ namespace BelleNex
             String translation = "";
             if (CountWords(input) < 1)
             {
+                return translation;
+            }
+            if (CountWords(input) == 1)
+            {
 
-                string url = string.Format("http://www.google.com/translate_t?hl=en&ie=UTF8&text={0}&langpair={1}", input, languagePair);
+                string url = string.Format("http://www.google.com/translate_t?hl=en&ie=UTF8&text={0}&langpair={1}", WebUtility.UrlEncode(input), languagePair);
                 WebClient webClient = new WebClient();
                 webClient.Encoding = System.Text.Encoding.UTF8;
-                translation = webClient.DownloadString(url);
+                try
+                {
+                    translation = webClient.DownloadString(url);
+                }
+                catch (WebException)
+                {
+                }
 
 
 
-                translation = translation.Substring(translation.IndexOf("<span title=\"") + "<span title=\"".Length);
+                int spanStart = translation.IndexOf("<span title=\"");
+                translation = spanStart < 0 ? "" : translation.Substring(spanStart + "<span title=\"".Length);
                 translation = translation.Substring(translation.IndexOf(">") + 1);
-                translation = translation.Substring(0, translation.IndexOf("</span>"));
+                int spanEnd = translation.IndexOf("</span>");
+                translation = spanEnd < 0 ? "" : translation.Substring(0, spanEnd);
 
                 _richTextBox2.Document.Blocks.Clear();
 
@@ -602,8 +614,8 @@ namespace BelleNex
             {
                 System.Windows.Forms.WebBrowser webBrowser1 = new System.Windows.Forms.WebBrowser();
 
-                translate_To = DetectSourceLanguage() + "|" + this.comboBoxTTSTo.SelectionBoxItem.ToString();
-                string url = string.Format("http://www.google.com/translate_t?hl=en&ie=UTF8&text={0}&langpair={1}", input, translate_To);
+                translate_To = languagePair;
+                string url = string.Format("http://www.google.com/translate_t?hl=en&ie=UTF8&text={0}&langpair={1}", WebUtility.UrlEncode(input), translate_To);
 
                 webBrowser1.GoToWebpage(url);
                 webBrowser1.Show();
@@ -919,7 +931,7 @@ namespace BelleNex
         ////////RICHED TEXT BOX STUFF//////////
         private void RichTextBox_SelectionChanged(object sender, EventArgs e)
         {
-           
+            richtextbox_selected_text = rtfEdit.SelectedText;
         }
 
         private void rtfEdit_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
