@@ -756,6 +756,7 @@ namespace BelleNex
 
                 try
                 {
+                    string text = rtfEdit.SelectionLength > 0 ? rtfEdit.SelectedText : rtfEdit.Text;
                     ThreadStart ts = delegate()
                     {
 
@@ -763,7 +764,7 @@ namespace BelleNex
                         VoiceInfo voiceInf = App.TheWindow.GlobalTTSVoice;
                         if (voiceInf != null)
                         {
-                            SetInstalledTTSVocies(voiceInf.Name_en);
+                            App.TheWindow.SpeakText(text);
                         }
                     };
 
@@ -999,10 +1000,10 @@ namespace BelleNex
                     int currentStartIndex = rtfEdit.SelectionStart;
                         if (rtfEdit.SelectionLength > 0)
                         {
-                            rtfEdit.Text = rtfEdit.Text.Remove(currentStartIndex, rtfEdit.SelectionLength);
+                            rtfEdit.SelectedText = "";
                         }
 
-                        rtfEdit.Text = rtfEdit.Text.Insert(currentStartIndex, _comparestring); 
+                        rtfEdit.SelectedText = _comparestring; 
                         rtfEdit.SelectionStart = currentStartIndex + _comparestring.Length;
                         rtfEdit.SelectionLength = 0;
 
@@ -1025,7 +1026,7 @@ namespace BelleNex
             if (rtfEdit.SelectionLength > 0)
             {
                 clipBoardText = rtfEdit.Text.Substring(currentStartIndex, currentStartLength);
-	            rtfEdit.Text = rtfEdit.Text.Remove(currentStartIndex, rtfEdit.SelectionLength);
+	            rtfEdit.SelectedText = "";
                 //copy the selected text into the clipboard
                 System.Windows.Clipboard.SetText(clipBoardText, System.Windows.TextDataFormat.Text);
             }
