@@ -106,7 +106,7 @@ namespace QuanoRex.Util
                     outStr = @"{-}";
                     break;
                 case '^':
-                    outStr = @"{?}";
+                    outStr = @"{^}";
                     break;
                 case '{':
                     outStr = @"{{}";
@@ -140,7 +140,7 @@ namespace QuanoRex.Util
                     outStr = @"{&}";
                     break;
                 case '?':
-                    outStr = @"{¤}";
+                    outStr = @"{?}";
                     break;
                 case '\\':
                     outStr = @"{\}";
@@ -159,6 +159,9 @@ namespace QuanoRex.Util
                     break;
                 case '@':
                     outStr = @"{@}";
+                    break;
+                case '~':
+                    outStr = @"{~}";
                     break;
                 default:
                     outStr = Convert.ToString(c);
