@@ -141,9 +141,9 @@ namespace QuanoRex.Util
 				while (line != null)
 				{
 					char[] sep = { '=' };
-					// Lines starting with #, ;, // or "rem" in any case are comments. This also
-					// skips a real key that begins with "rem", such as "REMOVE_X".
-					if (!line.StartsWith("#") && !line.ToLower().StartsWith("rem") && !line.StartsWith(";") && !line.StartsWith("//"))
+					// Lines starting with #, ;, // or "rem " in any case are comments. A real key that
+					// begins with "rem", such as "REMOVE_X", is still read.
+					if (!line.StartsWith("#") && !line.ToLower().StartsWith("rem ") && !line.StartsWith(";") && !line.StartsWith("//"))
 					{
 						// The line is split only at the first '=', so text may contain '='. For
 						// example, "A=b=c" gives id "A" and text "b=c".
@@ -196,14 +196,14 @@ namespace QuanoRex.Util
 		/// </summary>
 		/// <param name="inTextId">Get text for this id</param>
 		/// <param name="inLang">The language file to search</param>
-		/// <returns>The text string, or the upper-cased id if not found</returns>
+		/// <returns>The text string, or null if not found</returns>
         private static string PrivateGetTextBeforeInit(string inTextId, Constants.TextLanguage inLang)
         {
-            // The id is upper-cased, but ids in the file are compared as written. An English line
-            // with a lower-case id therefore never matches here.
+            // The id is upper-cased and ids in the file are upper-cased to compare, as the cache
+            // stores them.
             inTextId = inTextId.ToUpper();
 
-            string text = inTextId;
+            string text = null;
 
             try
             {
@@ -247,7 +247,7 @@ namespace QuanoRex.Util
                 while (line != null)
                 {
                     char[] sep = { '=' };
-                    if (!line.StartsWith("#") && !line.ToLower().StartsWith("rem") && !line.StartsWith(";") && !line.StartsWith("//"))
+                    if (!line.StartsWith("#") && !line.ToLower().StartsWith("rem ") && !line.StartsWith(";") && !line.StartsWith("//"))
                     {
                         string[] items = line.Split(sep, 2);
                         if (items.Length == 2)
@@ -256,7 +256,7 @@ namespace QuanoRex.Util
 
                             // A linear scan that stops at the first match, which is the same
                             // first-wins rule the cache uses.
-                            if (id != null && id.Equals(inTextId))
+                            if (id != null && id.ToUpper().Equals(inTextId))
                             {
                                 text = (String)items[1];
                                 break;
@@ -273,7 +273,7 @@ namespace QuanoRex.Util
             {
                 // DataSet did not match expected format.
                 // If this occurs, the language file is out of sync
-                text = inTextId;
+                text = null;
             }
 
             return text;
