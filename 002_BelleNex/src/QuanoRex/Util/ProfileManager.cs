@@ -15,6 +15,7 @@ namespace QuanoRex.Util
 
         private static object fileLock = new object();
         private static object initLock = new object();
+        private static volatile bool initialized;
 
         private QuanoRexProfileSettings activeProfile;
 
@@ -32,7 +33,7 @@ namespace QuanoRex.Util
         public static ProfileManager Instance()
         {
             // Double checking locking for threadsafety
-            if (singleton == null)
+            if (!initialized)
             {
                 lock (initLock)
                 {
@@ -40,6 +41,7 @@ namespace QuanoRex.Util
                     {
                         singleton = new ProfileManager();
                         Initialize();
+                        initialized = true;
                     }
                 }
             }
@@ -198,18 +200,16 @@ namespace QuanoRex.Util
                         activeProfile = profile;
                         // Update Active Profile Event
                         if (activeProfileUpdatedEvent != null)
-                        {
                             activeProfileUpdatedEvent(activeProfile);
 
-                            activeProfile.LangPropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_LangPropertyChanged);
-                            activeProfile.PenReadModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_PenReadModePropertyChanged);
-                            activeProfile.TextSepModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_TextSepModePropertyChanged);
+                        activeProfile.LangPropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_LangPropertyChanged);
+                        activeProfile.PenReadModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_PenReadModePropertyChanged);
+                        activeProfile.TextSepModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_TextSepModePropertyChanged);
 
-                            activeProfile.SoundPropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_SoundPropertyChanged);
-                            activeProfile.SplashPropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_SplashPropertyChanged);
-                            activeProfile.DoubleClickModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_DoubleClickModePropertyChanged);
-                            activeProfile.ButtonModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_ButtonModePropertyChanged);
-                        }
+                        activeProfile.SoundPropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_SoundPropertyChanged);
+                        activeProfile.SplashPropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_SplashPropertyChanged);
+                        activeProfile.DoubleClickModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_DoubleClickModePropertyChanged);
+                        activeProfile.ButtonModePropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(activeProfile_ButtonModePropertyChanged);
                         if (profileChanged != null)
                             profileChanged();
                         return true;
