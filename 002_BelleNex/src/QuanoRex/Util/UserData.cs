@@ -30,19 +30,19 @@ namespace QuanoRex.Util
 
             // Application.UserAppDataPath ends in company, product and version folders; dropping
             // the last segment leaves the per-user product folder shared by every version.
-            cachedUserDataPath = Application.UserAppDataPath;
-            string[] sa = cachedUserDataPath.Split( Path.DirectorySeparatorChar );
+            string path = Application.UserAppDataPath;
+            string[] sa = path.Split( Path.DirectorySeparatorChar );
             string sep = Path.DirectorySeparatorChar.ToString();
             // With three or fewer segments the path is kept whole, so a short path is never
             // trimmed down to a drive root.
             if(sa.Length > 3) {
-                cachedUserDataPath = String.Join( sep, sa,
+                path = String.Join( sep, sa,
                     0, sa.Length - 1 );
             }
             
             // Callers append file names directly, so every path getter returns a value ending in
-            // the separator.
-            cachedUserDataPath += Path.DirectorySeparatorChar;
+            // the separator. The cache is set only once the path is whole.
+            cachedUserDataPath = path + Path.DirectorySeparatorChar;
 
             return cachedUserDataPath;
         }
@@ -81,8 +81,8 @@ namespace QuanoRex.Util
                 return cachedUserDataPathIncVersion;
             }
             
-            cachedUserDataPathIncVersion = Application.UserAppDataPath;            
-            cachedUserDataPathIncVersion += Path.DirectorySeparatorChar;
+            string path = Application.UserAppDataPath;            
+            cachedUserDataPathIncVersion = path + Path.DirectorySeparatorChar;
             
             return cachedUserDataPathIncVersion;
         }
@@ -96,15 +96,15 @@ namespace QuanoRex.Util
                 return cachedAppDataPath;
             }
 
-            cachedAppDataPath = Application.UserAppDataPath;
-            string[] sa = cachedAppDataPath.Split( Path.DirectorySeparatorChar );
+            string path = Application.UserAppDataPath;
+            string[] sa = path.Split( Path.DirectorySeparatorChar );
             string sep = Path.DirectorySeparatorChar.ToString();
             if(sa.Length > 3) {
-                cachedAppDataPath = String.Join( sep, sa,
+                path = String.Join( sep, sa,
                     0, sa.Length - 1 );
             }
             
-            cachedAppDataPath +=  Path.DirectorySeparatorChar;
+            cachedAppDataPath = path +  Path.DirectorySeparatorChar;
 
             return cachedAppDataPath;
         }
@@ -124,15 +124,15 @@ namespace QuanoRex.Util
 
             // Application.CommonAppDataPath is shared by all users; the version folder is dropped
             // the same way as for the per-user path.
-            cachedCommonAppDataPath = Application.CommonAppDataPath;
-            string[] sa = cachedCommonAppDataPath.Split( Path.DirectorySeparatorChar );
+            string path = Application.CommonAppDataPath;
+            string[] sa = path.Split( Path.DirectorySeparatorChar );
             string sep = Path.DirectorySeparatorChar.ToString();
             if(sa.Length > 3) {
-               cachedCommonAppDataPath = String.Join( sep, sa,
+               path = String.Join( sep, sa,
                     0, sa.Length - 1 );
             }
             
-            cachedCommonAppDataPath +=  Path.DirectorySeparatorChar;
+            cachedCommonAppDataPath = path +  Path.DirectorySeparatorChar;
 
             return cachedCommonAppDataPath;
         }
@@ -146,8 +146,8 @@ namespace QuanoRex.Util
                 return cachedOldAppDataPath;
             }
 
-            cachedOldAppDataPath = Application.CommonAppDataPath;
-            string[] sa = cachedOldAppDataPath.Split( Path.DirectorySeparatorChar );
+            string path = Application.CommonAppDataPath;
+            string[] sa = path.Split( Path.DirectorySeparatorChar );
             string sep = Path.DirectorySeparatorChar.ToString();
             // With three or fewer segments the company folder is not replaced and the plain shared
             // path is returned.
@@ -156,11 +156,11 @@ namespace QuanoRex.Util
                 // product and version. With "C:\ProgramData\Co\Prod\1.0" the segments are [C:,
                 // ProgramData, Co, Prod, 1.0], so "Co" is replaced and "1.0" dropped.
                 sa[ sa.Length - 3 ] = "Example Works";
-                cachedOldAppDataPath = String.Join( sep, sa,
+                path = String.Join( sep, sa,
                     0, sa.Length - 1 );
             }
             
-            cachedOldAppDataPath +=  Path.DirectorySeparatorChar;
+            cachedOldAppDataPath = path +  Path.DirectorySeparatorChar;
 
             return cachedOldAppDataPath;
         }
@@ -469,6 +469,10 @@ namespace QuanoRex.Util
                     // Here the macro-language code "no" brings in all three Norwegian variants,
                     // where LCID_To_AbbyyLang maps each code to one.
                     retList.Add("Norwegian"); retList.Add("NorwegianBokmal"); retList.Add("NorwegianNynorsk"); break;
+                case "nb":
+                    retList.Add("NorwegianBokmal"); break;
+                case "nn":
+                    retList.Add("NorwegianNynorsk"); break;
                 case "da":
                     retList.Add("Danish"); break;
                 case "fi":
