@@ -142,9 +142,9 @@ namespace BelleNex {
 						bool found = false;
 						for (int ruleItem = 0; ruleItem < ruleList.Count && !found; ruleItem++) {
 							ScanRule r = ruleList[ruleItem];
-							// A rule with an empty inStr matches at once, so it flushes every
-							// character unchanged.
-							if (r != null && tmpRes.ToString().Contains(r.inStr)) {
+							// A rule with an empty or null inStr is skipped, as SetScanRules and
+							// GetScanRulesAsString drop it.
+							if (r != null && !String.IsNullOrEmpty(r.inStr) && tmpRes.ToString().Contains(r.inStr)) {
 								res.Append(tmpRes.Replace(r.inStr, r.outStr).ToString());
 								tmpRes = new StringBuilder();
 								found = true;
