@@ -71,5 +71,32 @@ namespace Tests
 
 			Assert.NotNull(Install(installer).Error);
 		}
+
+		[Fact]
+		public void CancelInstallEndsTheRunningInstaller()
+		{
+			Directory.CreateDirectory(dir);
+			string pidFile = Path.Combine(dir, "pid.txt");
+			string setup = Path.Combine(dir, "setup.sh");
+			File.WriteAllText(setup, "#!/bin/sh\necho $$ > '" + pidFile + ".tmp'\nmv '" + pidFile + ".tmp' '" + pidFile + "'\nexec sleep 60\n");
+			Process.Start("chmod", "+x " + setup).WaitForExit();
+			Installer installer = new Installer();
+			installer.InstallerFileName = setup;
+			AsyncCompletedEventArgs result = null;
+			ManualResetEvent done = new ManualResetEvent(false);
+			installer.InstallCompletedHandler += (s, e) => { result = e; done.Set(); };
+
+			installer.StartInstall();
+			for (int i = 0; i < 100 && !File.Exists(pidFile); i++)
+			{
+				Thread.Sleep(100);
+			}
+			int pid = int.Parse(File.ReadAllText(pidFile).Trim());
+			Assert.True(installer.CancelInstall());
+
+			Assert.True(done.WaitOne(10000));
+			Assert.True(result.Cancelled);
+			Assert.Throws<ArgumentException>(() => Process.GetProcessById(pid));
+		}
 	}
 }

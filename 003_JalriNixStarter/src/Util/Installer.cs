@@ -89,6 +89,7 @@ namespace JalriNixStarter.Util
             // if still installing => get out
             if (p_installing == true)
             {
+                bgw_cancelled = true;
                 bgw.CancelAsync();
                 p_installing = false;
                 if (InstallTimeoutHandler != null)
@@ -103,7 +104,7 @@ namespace JalriNixStarter.Util
         /// </summary>
         public void StartInstall()
         {
-            if (p_installing == false)
+            if (p_installing == false && bgw.IsBusy == false)
             {
                 this.bgw_cancelled = false;
                 this.p_installing = true;
@@ -159,8 +160,16 @@ namespace JalriNixStarter.Util
                 }
 
                 proc1.Start();
-                proc1.WaitForExit(); // No timeout here; the timer handles it
+                // No timeout here; the timer or CancelInstall cancels the worker, which then kills the installer
+                while (!proc1.WaitForExit(500))
+                {
+                    if (bgw.CancellationPending)
+                    {
+                        proc1.Kill();
+                    }
+                }
                 e.Result = proc1.ExitCode;
+                proc1.Dispose();
             }
             catch (Exception ex)
             {
