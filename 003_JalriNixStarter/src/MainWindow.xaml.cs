@@ -173,11 +173,11 @@ namespace JalriNixStarter
                     {
                         label_Info.Content = TextManager.GetInstance().GetText("TXT_STARTER_VER_INFO");
                         String appPath = String.Format("{0}\\{1}", this.GetExecutingApplicationFolder(), "JalriNix.exe");
-                        Assembly curAssemb = Assembly.LoadFile(appPath);
+                        AssemblyName curAssemb = File.Exists(appPath) ? AssemblyName.GetAssemblyName(appPath) : null;
                         if (curAssemb != null)
                         {
                             this.Visibility = System.Windows.Visibility.Visible;
-                            System.Version verFromCurAsm = curAssemb.GetName().Version;
+                            System.Version verFromCurAsm = curAssemb.Version;
                             String curAppVer = verFromCurAsm.ToString();
                             String downIflAppVer = appInfoObj.Version;
 
@@ -256,7 +256,7 @@ namespace JalriNixStarter
         {
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new GenDelegate(delegate()
                 {
-                    if (isCancelled == false && e.Cancelled == false)
+                    if (isCancelled == false && e.Cancelled == false && e.Error == null)
                     {
                         this.button_Cancel.IsEnabled = false;
                         this.progressBar_download.Value = 100;
@@ -650,7 +650,7 @@ namespace JalriNixStarter
         /// </summary>
         private void Background_KeyUp(object sender, KeyEventArgs e)
         {
-            if (this.button_Cancel.IsVisible && this.button_Cancel.IsEnabled)
+            if (e.Key == Key.Escape && this.button_Cancel.IsVisible && this.button_Cancel.IsEnabled)
             {
                 AutomationPeer peer = UIElementAutomationPeer.CreatePeerForElement(this.button_Cancel);
                 IInvokeProvider provider = peer.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
