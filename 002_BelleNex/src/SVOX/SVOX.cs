@@ -50,7 +50,7 @@ namespace SVOX
     internal delegate void
         SVOX_SamplesProcDelegate(IntPtr engine,
               IntPtr channel,
-              Int16[] samples,            // the generated speech; 16-bit, mono
+              [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] Int16[] samples, // the generated speech; 16-bit, mono, nrOfSamples long
               Int32 nrOfSamples,
               IntPtr userData);
 
