@@ -98,11 +98,11 @@ namespace SVOX
       }
 
       /// <summary>
-      /// -1 means no voice count has been recorded yet. The base directory starts empty, so
-      /// Directory.Exists returns false for it.
+      /// -1 means no voice count has been recorded yet. The base directory starts as the voices
+      /// folder.
       /// </summary>
       int mNumVoices = -1;
-      string mBaseDirCache = "";
+      string mBaseDirCache = UserData.GetVoicesBasePath();
       //CheckIfNewVoiceInstalled returns true if any new voice has been installed since the SVOX Wrapper has been initialized
       internal bool CheckIfNewVoiceInstalled()
       {
@@ -110,8 +110,8 @@ namespace SVOX
 
          try
          {
-            // On the first call mBaseDirCache is empty, so this test fails and the voices path is
-            // never loaded. The count is then taken from whatever mPilArray already holds.
+            // While the voices folder does not exist nothing is scanned, and the count is taken
+            // from whatever mPilArray already holds.
             if (Directory.Exists(mBaseDirCache))
             {
                // Compares the current voice count with the count from the previous call. The
@@ -367,6 +367,9 @@ namespace SVOX
 
                   return false;
                }
+
+               //SVOXWrapper has been initialized properly
+               mInitialized = true;
             }
             else
             {
@@ -382,13 +385,9 @@ namespace SVOX
          }
          finally
          {
-            // Runs before mInitialized is set below. Another thread can take the lock in between
-            // and see the old value.
+            // mInitialized is set above while the lock is still held.
             mMutex.ReleaseMutex();
          }
-
-         //SVOXWrapper has been initialized properly
-         mInitialized = true;
 
          //SVOX engine was successfully initialized
          return true;
