@@ -337,8 +337,9 @@ namespace DorvaRel
                 //Uninitialize PrisaRex
                 this.UninitBTSupport();
                 PrisaRex.PrisaRexWrapper.UnInitialize();
-                //Uninitialize abbyy ocr
-                mFrEngine.UnInitialize();
+                //Uninitialize abbyy ocr; there is none when no OCR engine was installed
+                if (mFrEngine != null)
+                    mFrEngine.UnInitialize();
 
                 CPadWrapper.UnInitialize();
             }
