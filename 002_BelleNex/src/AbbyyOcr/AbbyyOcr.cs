@@ -146,7 +146,7 @@ namespace AbbyyOcr
 	/// Runs one recognition of "init.bmp" with ignorePen set, so the engine libraries are loaded
 	/// before real scans. The file is resolved by the native side against its current directory.
 	/// Returns false on a non-Ok status or any exception and never throws; the returned text
-	/// pointer is not read.
+	/// pointer is released unread.
 	/// </summary>
 	public bool InitLoadLibs()
 	{
@@ -160,6 +160,7 @@ namespace AbbyyOcr
 			IntPtr txtPtr = IntPtr.Zero;
 			status = Int_AbbyyRecognizeImageOverload("init.bmp", ref txtPtr, true);
 			if (status == AbbyyOcrAPIStatus.ABBYYOCR_API_OK) retVal = true;
+			if (txtPtr != IntPtr.Zero) Int_AbbyyReleaseString(ref txtPtr);
 		    }
 		    catch
 		    {
