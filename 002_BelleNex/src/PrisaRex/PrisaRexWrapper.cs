@@ -380,6 +380,7 @@ namespace PrisaRex
                             IntPtr buffer = Marshal.AllocHGlobal((Int32)size);
                             if (WritePenDataToBuffer(handle, buffer, size) != PrisaRexAPIStatus.PRISAREX_API_OK)
                             {
+                                Marshal.FreeHGlobal(buffer);
                                 throw new QuanoRexException("WritePenDataToBuffer failed");
                             }
 
@@ -524,6 +525,7 @@ namespace PrisaRex
                             Trace.WriteLine("4");
                             if (WriteScanImageBitmap(handle, buffer, size) != PrisaRexAPIStatus.PRISAREX_API_OK)
                             {
+                                Marshal.FreeHGlobal(buffer);
                                 throw new QuanoRexException("WriteScanImageBitmap failed");
                             }
                             Trace.WriteLine("5");
