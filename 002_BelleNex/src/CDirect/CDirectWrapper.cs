@@ -14,8 +14,8 @@ namespace CDirect
         public static void Initialize()
         {
             // The native library is given an expected version string; any status other than
-            // Success becomes a QuanoRexException, so this call must succeed before the library is
-            // used.
+            // CDIRECT_API_OK becomes a QuanoRexException, so this call must succeed before the
+            // library is used.
             CDirectAPIStatus res = InitializeCDirect("1.0.5.26");
 
             if (res != CDirectAPIStatus.CDIRECT_API_OK)
