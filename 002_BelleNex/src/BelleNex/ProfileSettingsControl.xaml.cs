@@ -29,7 +29,9 @@ namespace BelleNex
 			}
 			set
 			{
+				profile.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(profile_PropertyChanged);
 				profile = value;
+				profile.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(profile_PropertyChanged);
 				this.scanSettingsCtrl.Profile = profile;
 				this.ocrSettingsCtrl.Profile = profile;
 				// Only a profile named "default" in any letter case hides and disables the delete
@@ -57,8 +59,8 @@ namespace BelleNex
 			InitializeComponent();
 			
 			MainWindow.applicationLanguageChangeEvent += new GenDelegate(MainWindow_applicationLanguageChangeEvent);
-			// This handler is attached to the profile object created by the field initializer. A
-			// profile later assigned through the Profile setter does not get this handler.
+			// This handler is attached to the profile object created by the field initializer; the
+			// Profile setter moves it to each profile assigned later.
 			profile.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(profile_PropertyChanged);
 
 		}
@@ -110,7 +112,7 @@ namespace BelleNex
 				// time.
 				this.Dispatcher.BeginInvoke(new GenDelegate(delegate
 				{
-					if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Equals(Profile.Name) == true)
+					if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Name.Equals(Profile.Name) == true)
 					{
 						this.EnableProfileCheckBox.IsChecked = true;
 						this.EnableProfileCheckBox.IsEnabled = false; // Not possible with "mouse" to deslect active profile
@@ -148,7 +150,7 @@ namespace BelleNex
 			{
 				// The default profile is made active before the delete runs. This keeps the active
 				// profile from ever pointing at a profile that has already been removed.
-				if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Equals(Profile.Name) == true)
+				if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Name.Equals(Profile.Name) == true)
 				{
 					// The default profile is required.
 					// Since this profile is to be deleted, the deafult will be selected instead
