@@ -108,9 +108,9 @@ namespace BelleNex
             this.FuncBtn_Backspace.Content = tm.GetText("SCANSET_FNBTN_BACKSPACE");
             this.FuncBtn_Nothing.Content = tm.GetText("SCANSET_FNBTN_NOTHING");
             this.FuncBtn_PasteText.Content = tm.GetText("SCANSET_FNBTN_PASTETEXT");
-            // This overwrites any text typed into the paste box with the localized default on
-            // every language change; UpdateGUI later replaces it with the profile's stored string.
-            this.PasteTextInputBox.Text = tm.GetText("SCANSET_FNBTN_PASTETEXTTEXT");
+            // The box keeps the profile's stored string; only a profile without one shows the
+            // localized default.
+            this.PasteTextInputBox.Text = this.Profile.FunctionButtonString ?? tm.GetText("SCANSET_FNBTN_PASTETEXTTEXT");
 
             this.TxtStrokeSepLbl.Content = tm.GetText("SCANSET_TEXTSTROKESEP");
             this.Stroke_Tab.Content = tm.GetText("SCANSET_TEXTSTROKE_TAB");
@@ -350,7 +350,10 @@ namespace BelleNex
         {
             // Unlike the other handlers this runs synchronously. Setting SelectedIndex in
             // UpdateGUI also raises it, so loading a profile writes ClickClickMode straight back;
-            // an index of -1 leaves the new DoubleClickMode at its default.
+            // an index of -1 (no entry selected, as while UpdateUITexts refills the box) leaves
+            // the profile's ClickClickMode as it is.
+            if (this.DoubleBtnBox.SelectedIndex == -1)
+                return;
             DoubleClickMode dc = new DoubleClickMode();
             
             if(this.DoubleBtnBox.SelectedIndex == 0)
