@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using BelleNex.TX_Text_Control.QuanoRex_Util;
 using QuanoRex.Util;
 using Xunit;
 
@@ -47,6 +48,20 @@ namespace Tests
 			Assert.Equal(new List<int> { 3, 7 }, loaded.AbbyyReadingLangs);
 			Assert.Equal(ReadMode.QuanoRexReadingMode.DIGITS, loaded.PenReadMode.Mode);
 			Assert.True(loaded.RemoveTrailingHyphen);
+		}
+
+		[Fact]
+		public void EditorShowsThePasteTextChoiceItWasGiven()
+		{
+			ProfileManager manager = NewManager();
+			manager.CreateNewProfile("default");
+			manager.SetActiveProfile("default");
+			TextManager.GetInstance().SetLanguage(Constants.TextLanguage.en);
+
+			ScanSettings scanSettings = new ScanSettings();
+			scanSettings.SetFunctionButton("Paste text");
+
+			Assert.Equal("Paste text", scanSettings.GetActiveFunctionButton());
 		}
 	}
 }

@@ -110,8 +110,7 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
         // finds and returns a string for the current Function Button
         public string GetActiveFunctionButton()
         {
-            // There is no STRING branch below, so a STRING button mode comes back as the raw text
-            // "STRING", not the paste-text label.
+            // A STRING button mode comes back as the paste-text label that SetFunctionButton takes.
             string activeFuncButton = settings.ButtonMode.Mode.ToString();
 
             if (activeFuncButton.Equals("BACKSPACE"))
@@ -133,6 +132,10 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
             else if (activeFuncButton.Equals("TAB"))
             {
                 activeFuncButton = txtMan.GetText("SCANSET_FNBTN_TAB");
+            }
+            else if (activeFuncButton.Equals("STRING"))
+            {
+                activeFuncButton = txtMan.GetText("SCANSET_FNBTN_PASTETEXT");
             }
 
             return activeFuncButton;
