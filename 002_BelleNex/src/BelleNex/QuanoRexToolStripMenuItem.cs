@@ -68,15 +68,15 @@ namespace BelleNex
         /// </param>
         protected override void OnPaint(PaintEventArgs e)
         {
-            base.OnPaint(e);
             Rectangle rectangle = ContentRectangle;
 
             if (backBrush != null)
             {
-                // The fill is painted after the base paint, so it covers the content area,
-                // including any text the base class has drawn.
+                // The fill is painted before the base paint, so the text the base class draws
+                // stays on top of it.
                 e.Graphics.FillRectangle(backBrush, rectangle);
             }
+            base.OnPaint(e);
 
             // Assigning Text to itself is meant to make the item redraw its text over the fill.
             Text = this.Text; // Force the text to be painted again
