@@ -239,6 +239,7 @@ namespace BelleNex
             if (ProfileManager.Instance().ActiveProfile != null)
             {
                 menuItemTextToCursor.DropDown.Enabled = ProfileManager.Instance().ActiveProfile.Name.Equals("default");
+                menuItemTextToCursor.Checked = ProfileManager.Instance().ActiveProfile.Name.Equals("default");
             }
 
             CreateTTCDropDownMenu(menuItemTextToCursor);
@@ -288,8 +289,8 @@ namespace BelleNex
         }
 
         /// <summary>
-        /// Of the four separator choices, only the one matching the active profile's current
-        /// TextSepMode is added. The others are built but discarded.
+        /// All four separator choices are added; the one matching the active profile's current
+        /// TextSepMode is checked.
         /// </summary>
         private void AddTextSeparatorDropDown(ToolStripMenuItem parentItem)
         {
@@ -310,7 +311,8 @@ namespace BelleNex
                     item.Click += new EventHandler(textSepItem_Click);
                     item.CheckOnClick = true;
                     item.CheckedChanged += new EventHandler(SingleItemChecked_CheckedChanged);
-                    if ((ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.TAB)) parentItem.DropDownItems.Add(item);
+                    parentItem.DropDownItems.Add(item);
+                    item.Checked = (ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.TAB);
                 }
                 #endregion
                 #region enter
@@ -323,7 +325,8 @@ namespace BelleNex
                     item.Click += new EventHandler(textSepItem_Click);
                     item.CheckOnClick = true;
                     item.CheckedChanged += new EventHandler(SingleItemChecked_CheckedChanged);
-                    if ((ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.ENTER)) parentItem.DropDownItems.Add(item);
+                    parentItem.DropDownItems.Add(item);
+                    item.Checked = (ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.ENTER);
                 }
                 #endregion
                 #region space
@@ -336,7 +339,8 @@ namespace BelleNex
                     item.Click += new EventHandler(textSepItem_Click);
                     item.CheckOnClick = true;
                     item.CheckedChanged += new EventHandler(SingleItemChecked_CheckedChanged);
-                    if ((ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.SPACE)) parentItem.DropDownItems.Add(item);
+                    parentItem.DropDownItems.Add(item);
+                    item.Checked = (ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.SPACE);
                 }
                 #endregion
                 #region nothing
@@ -349,7 +353,8 @@ namespace BelleNex
                     item.Click += new EventHandler(textSepItem_Click);
                     item.CheckOnClick = true;
                     item.CheckedChanged += new EventHandler(SingleItemChecked_CheckedChanged);
-                    if ((ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.NOTHING)) parentItem.DropDownItems.Add(item);
+                    parentItem.DropDownItems.Add(item);
+                    item.Checked = (ProfileManager.Instance().ActiveProfile.TextSepMode.Mode == TextStrokeSeparatorMode.TextStrokeSeparator.NOTHING);
                 }
                 #endregion
             }
