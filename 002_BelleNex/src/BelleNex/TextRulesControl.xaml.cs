@@ -111,7 +111,7 @@ namespace BelleNex
       if (dataGridView_Rules.SelectedItems.Count == 1 && textBoxReplace.Text.Length > 0)
       {
         ScanRules.ScanRule newRule = new ScanRules.ScanRule(textBoxReplace.Text, textBoxWith.Text);
-        textRulesDisplay[dataGridView_Rules.SelectedIndex] = newRule;
+        textRulesDisplay[textRulesDisplay.IndexOf((ScanRules.ScanRule)dataGridView_Rules.SelectedItem)] = newRule;
       }
     }
 
@@ -128,9 +128,10 @@ namespace BelleNex
 
     private void button_DeleteRule_Click(object sender, System.EventArgs e)
     {
-      // SelectedIndex is used as the index into textRulesDisplay, the grid's ItemsSource.
+      // The selected rule itself is removed from textRulesDisplay, the grid's ItemsSource; the
+      // grid's SelectedIndex follows its sorted view, not this collection.
       if (dataGridView_Rules.SelectedItems.Count == 1)
-        textRulesDisplay.RemoveAt(dataGridView_Rules.SelectedIndex);
+        textRulesDisplay.Remove((ScanRules.ScanRule)dataGridView_Rules.SelectedItem);
     }
 
     private void dataGridView_Rules_SelectionChanged(object sender, System.EventArgs e)
