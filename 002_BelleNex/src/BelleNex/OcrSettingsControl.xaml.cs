@@ -169,6 +169,8 @@ namespace BelleNex
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Removed first, so a control that is loaded again keeps a single handler.
+            MainWindow.applicationLanguageChangeEvent -= new GenDelegate(MainWindow_applicationLanguageChangeEvent);
             MainWindow.applicationLanguageChangeEvent += new GenDelegate(MainWindow_applicationLanguageChangeEvent);
 
             UpdateUITexts();

@@ -147,11 +147,12 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
                 {
                     if (key.ValueCount > 0)
                     {
-                        Microsoft.Win32.RegistryKey keyToSet = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies", true);
-                        keyToSet.CreateSubKey("Language");
-                        keyToSet = keyToSet.OpenSubKey("Language", true);
-
-                        return (String)keyToSet.GetValue("language");
+                        using (Microsoft.Win32.RegistryKey parentKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies", true))
+                        using (Microsoft.Win32.RegistryKey createdKey = parentKey.CreateSubKey("Language"))
+                        using (Microsoft.Win32.RegistryKey keyToSet = parentKey.OpenSubKey("Language", true))
+                        {
+                            return (String)keyToSet.GetValue("language");
+                        }
                     }
                     else
                         return "";
