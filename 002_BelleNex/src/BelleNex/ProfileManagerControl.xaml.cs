@@ -153,7 +153,7 @@ namespace BelleNex
                 {
                     ProfileSettingsControl curPSC = (ProfileSettingsControl)tci.Content;
 
-                    if (ProfileManager.Instance().ActiveProfile.Name.Equals(curPSC.Profile.Name))
+                    if (ProfileManager.Instance().ActiveProfile.Equals(curPSC.Profile.Name))
                         ProfilesTabCtl.SelectedItem = tci;
                 }
             };

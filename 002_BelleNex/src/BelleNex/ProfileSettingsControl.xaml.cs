@@ -112,7 +112,7 @@ namespace BelleNex
 				// time.
 				this.Dispatcher.BeginInvoke(new GenDelegate(delegate
 				{
-					if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Name.Equals(Profile.Name) == true)
+					if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Equals(Profile.Name) == true)
 					{
 						this.EnableProfileCheckBox.IsChecked = true;
 						this.EnableProfileCheckBox.IsEnabled = false; // Not possible with "mouse" to deslect active profile
@@ -150,7 +150,7 @@ namespace BelleNex
 			{
 				// The default profile is made active before the delete runs. This keeps the active
 				// profile from ever pointing at a profile that has already been removed.
-				if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Name.Equals(Profile.Name) == true)
+				if (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.Equals(Profile.Name) == true)
 				{
 					// The default profile is required.
 					// Since this profile is to be deleted, the deafult will be selected instead

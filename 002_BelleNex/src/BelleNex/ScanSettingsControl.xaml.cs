@@ -110,7 +110,7 @@ namespace BelleNex
             this.FuncBtn_PasteText.Content = tm.GetText("SCANSET_FNBTN_PASTETEXT");
             // The box keeps the profile's stored string; only a profile without one shows the
             // localized default.
-            this.PasteTextInputBox.Text = this.Profile.FunctionButtonString ?? tm.GetText("SCANSET_FNBTN_PASTETEXTTEXT");
+            this.PasteTextInputBox.Text = this.Profile?.FunctionButtonString ?? tm.GetText("SCANSET_FNBTN_PASTETEXTTEXT");
 
             this.TxtStrokeSepLbl.Content = tm.GetText("SCANSET_TEXTSTROKESEP");
             this.Stroke_Tab.Content = tm.GetText("SCANSET_TEXTSTROKE_TAB");
