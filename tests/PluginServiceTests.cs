@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using BelleNex.Util;
 using QuanoRex.PluginService;
 using Xunit;
 
@@ -40,6 +42,21 @@ namespace Tests
 			}
 			Assert.False(connected);
 			Assert.Equal(QuanoRexConnectionStatus.CONNECTION_FAIL, result.Status);
+		}
+
+		[Fact]
+		public void EqualVoicesAreOneKeyInAHashSet()
+		{
+			VoiceInfo first = new VoiceInfo();
+			first.Id = "svox-en-GB";
+			first.Version = "1";
+			VoiceInfo second = new VoiceInfo();
+			second.Id = "svox-en-GB";
+			second.Version = "1";
+
+			HashSet<VoiceInfo> voices = new HashSet<VoiceInfo> { first };
+
+			Assert.True(voices.Contains(second));
 		}
 	}
 }

@@ -155,11 +155,11 @@ namespace BelleNex.Util
         }
 
         /// <summary>
-        /// Equals compares Id and Version, while the hash comes from the base class.
+        /// Equals compares Id and Version, so the hash comes from both as well.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Id + "|" + Version).GetHashCode();
         }
         /// <summary>
         /// Two voices are equal only when both Id and Version are non-null and match; a null Id or

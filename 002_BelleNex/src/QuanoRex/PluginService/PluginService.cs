@@ -162,7 +162,7 @@ namespace QuanoRex.PluginService
 
         /// <summary>
         /// Throws when either Name is null. The constructor sets it to empty, but deserialization
-        /// or a setter can still make it null. GetHashCode is not overridden to match this.
+        /// or a setter can still make it null. GetHashCode matches this by hashing Name alone.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -174,6 +174,11 @@ namespace QuanoRex.PluginService
             QuanoRexClient client = (QuanoRexClient)obj;
             if (client.Name.Equals(this.Name)) return true;
             return false;
+        }
+
+        public override int GetHashCode()
+        {
+            return name == null ? 0 : name.GetHashCode();
         }
 
     
