@@ -345,7 +345,10 @@ namespace QuanoRex.PluginService
             {
                 if (client.InputLanguages != null)
                 {
-                    profileSettings.AbbyyReadingLangs.Clear();
+                    // The list is taken once: read again while empty, the getter would refill it
+                    // from the input languages before the client's are added.
+                    List<int> readingLangs = profileSettings.AbbyyReadingLangs;
+                    readingLangs.Clear();
                     for (int i = 0; i < client.InputLanguages.Count; i++)
                     {
                         // An Id above -1 is taken as is. Otherwise the language name is looked up,
@@ -353,7 +356,7 @@ namespace QuanoRex.PluginService
                         // gives [5].
                         if (client.InputLanguages[i].Id > -1)
                         {
-                            profileSettings.AbbyyReadingLangs.Add(
+                            readingLangs.Add(
                                 client.InputLanguages[i].Id);
                         }
                         else
@@ -365,16 +368,16 @@ namespace QuanoRex.PluginService
                                 client.InputLanguages[i].Language);
                             if (abbyyId > -1)
                             {
-                                profileSettings.AbbyyReadingLangs.Add(abbyyId);
+                                readingLangs.Add(abbyyId);
                             }
                         }
                     }
                 }
                 else
                 {
-                    // A null language list sets the profile list to null, while an empty list
-                    // leaves it empty, so readers meet both.
-                    profileSettings.AbbyyReadingLangs = null;
+                    // A null language list leaves the profile list empty, as an empty list does;
+                    // the getter then refills it from the input languages.
+                    profileSettings.AbbyyReadingLangs = new List<int>();
                 }
             }
             
@@ -716,11 +719,11 @@ namespace QuanoRex.PluginService
                 retVal.AssemblyPath = profileSettings.AddonAssemblyPath;
 
                 // OCR Config. Get languages
-                lock (QuanoRex.Util.ProfileManager.Instance().ActiveProfile.abbyy_lock)
+                lock (profileSettings.abbyy_lock)
                 {
                     retVal.InputLanguages = new List<QuanoRexInputLanguage>();
                     foreach (int abbyyLangId in
-                                QuanoRex.Util.ProfileManager.Instance().ActiveProfile.AbbyyReadingLangs)
+                                profileSettings.AbbyyReadingLangs)
                     {
                         QuanoRexInputLanguage input = new QuanoRexInputLanguage();
                         input.Id = abbyyLangId;
