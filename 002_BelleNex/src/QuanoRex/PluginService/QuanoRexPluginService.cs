@@ -137,8 +137,7 @@ namespace QuanoRex.PluginService
         void host_Faulted(object sender, EventArgs e)
         {
             System.Diagnostics.Trace.WriteLine("QuanoRexPluginService: host_Faulted");
-            lock (clientDict)
-                clientDict.Clear();
+            lock (clientDict) clientDict.Clear();
             ServerOpen = false;
         }
 
@@ -151,8 +150,7 @@ namespace QuanoRex.PluginService
         void host_Closed(object sender, EventArgs e)
         {
             System.Diagnostics.Trace.WriteLine("QuanoRexPluginService: host_Closed");
-            lock (clientDict)
-                clientDict.Clear();
+            lock (clientDict) clientDict.Clear();
             ServerOpen = false;
         }
 
@@ -202,8 +200,7 @@ namespace QuanoRex.PluginService
         {
             // The disconnect event is raised with the name even if the entry was no longer in the
             // dictionary.
-            lock (clientDict)
-                clientDict.Remove(client);
+            lock (clientDict) clientDict.Remove(client);
             if (clientDisconnectedEventHandler != null)
                 clientDisconnectedEventHandler(client.Name);
 
@@ -227,35 +224,32 @@ namespace QuanoRex.PluginService
             // Failed entries are collected and removed after the loop, because changing the
             // dictionary while enumerating its keys makes the enumerator throw.
             List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
-            lock (clientDict)
+            lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
             {
-                foreach (QuanoRexClient client in clientDict.Keys)
-                {
 
-                    try
+                try
+                {
+                    // Names match case-insensitively, so "Reader" and "reader" count as the same
+                    // client.
+                    if (client.Name.ToLower().CompareTo(name.ToLower()) == 0)
                     {
-                        // Names match case-insensitively, so "Reader" and "reader" count as the same
-                        // client.
-                        if (client.Name.ToLower().CompareTo(name.ToLower()) == 0)
-                        {
-                            // call back on the same client i.e. the client is connected, but sends a new connection request
-                            // so they have been unable to exit the application properly...
-                            ICPenCallback CurrentCB = clientDict[client];
-                            // If the existing client answers the ping, the new request is refused. If
-                            // the ping throws, the stale entry is dropped below and the connection
-                            // goes ahead.
-                            CurrentCB.PingFromServer();
-                            conResult.Status = QuanoRexConnectionStatus.HAS_CLIENT_CONNECTION;
-                            return false;
-                        }
+                        // call back on the same client i.e. the client is connected, but sends a new connection request
+                        // so they have been unable to exit the application properly...
+                        ICPenCallback CurrentCB = clientDict[client];
+                        // If the existing client answers the ping, the new request is refused. If
+                        // the ping throws, the stale entry is dropped below and the connection
+                        // goes ahead.
+                        CurrentCB.PingFromServer();
+                        conResult.Status = QuanoRexConnectionStatus.HAS_CLIENT_CONNECTION;
+                        return false;
                     }
-                    catch
-                    {
-                        removeClients.Add(client);
-                        // Only the first failing entry is removed here; later stale entries stay until
-                        // another call sweeps them.
-                        break; // the TryCall failed, no need to check the others
-                    }
+                }
+                catch
+                {
+                    removeClients.Add(client);
+                    // Only the first failing entry is removed here; later stale entries stay until
+                    // another call sweeps them.
+                    break; // the TryCall failed, no need to check the others
                 }
             }
             if (removeClients.Count > 0)
@@ -281,8 +275,7 @@ namespace QuanoRex.PluginService
             cclient.Name = name;
             // The callback must be read here, still on the WCF thread of the Connect call, because
             // OperationContext.Current is not available on other threads.
-            lock (clientDict)
-                clientDict.Add(cclient, CurrentCallback);
+            lock (clientDict) clientDict.Add(cclient, CurrentCallback);
 
             System.Diagnostics.Trace.WriteLine(String.Format("Add-on client has connected, num clients: {0}", clientDict.Count));
             conResult.Status = QuanoRexConnectionStatus.CONNECTION_OK;
@@ -392,14 +385,11 @@ namespace QuanoRex.PluginService
             System.Diagnostics.Trace.WriteLine(String.Format("client disconnect from:{0}", clientName));
             List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
 
-            lock (clientDict)
+            lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
             {
-                foreach (QuanoRexClient client in clientDict.Keys)
+                if (client.Name.ToLower().CompareTo(clientName.ToLower()) == 0)
                 {
-                    if (client.Name.ToLower().CompareTo(clientName.ToLower()) == 0)
-                    {
-                        removeClients.Add(client);
-                    }
+                    removeClients.Add(client);
                 }
             }
             if (removeClients.Count > 0)
@@ -418,24 +408,21 @@ namespace QuanoRex.PluginService
             System.Diagnostics.Trace.WriteLine("ProfileManager_activeProfileChangeEvent");
             List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
 
-            lock (clientDict)
+            lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
             {
-                foreach (QuanoRexClient client in clientDict.Keys)
-                {
 
-                    try
-                    {
+                try
+                {
                     
-                        ICPenCallback CurrentCB = clientDict[client];
-                        CurrentCB.ActiveProfileChanged(activeProfile.Name);
-                    }
-                    catch
-                    {
-                        removeClients.Add(client);
-                        // Stops at the first failing client, so the rest are not told about this
-                        // change and only that one is removed.
-                        break; // the TryCall failed, no need to check the others
-                    }
+                    ICPenCallback CurrentCB = clientDict[client];
+                    CurrentCB.ActiveProfileChanged(activeProfile.Name);
+                }
+                catch
+                {
+                    removeClients.Add(client);
+                    // Stops at the first failing client, so the rest are not told about this
+                    // change and only that one is removed.
+                    break; // the TryCall failed, no need to check the others
                 }
             }
             if (removeClients.Count > 0)
@@ -479,26 +466,24 @@ namespace QuanoRex.PluginService
             if (ServerOpen)
             {
                 // tell all connected plugins that the server is closing
-                lock (clientDict)
+                lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
                 {
-                    foreach (QuanoRexClient client in clientDict.Keys)
+
+                    try
+                    {
+                        ICPenCallback CurrentCB = clientDict[client];
+                        CurrentCB.ServerClosing();
+                    }
+                    catch
                     {
 
-                        try
-                        {
-                            ICPenCallback CurrentCB = clientDict[client];
-                            CurrentCB.ServerClosing();
-                        }
-                        catch
-                        {
-
-                        }
                     }
-
-                    // remove all clients
-
-                    clientDict.Clear();
                 }
+
+                // remove all clients
+                
+                lock (clientDict) clientDict.Clear();
+                
             }
         }
 
@@ -521,29 +506,26 @@ namespace QuanoRex.PluginService
                                       ScannedText = text
                                   };
                 List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
-                lock (clientDict)
+                lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
                 {
-                    foreach (QuanoRexClient client in clientDict.Keys)
-                    {
 
-                        try
+                    try
+                    {
+                        if (clientName.ToLower().CompareTo(client.Name.ToLower()) == 0)
                         {
-                            if (clientName.ToLower().CompareTo(client.Name.ToLower()) == 0)
-                            {
-                                ICPenCallback CurrentCB = clientDict[client];
-                                System.Diagnostics.Trace.WriteLine("Sending text to plugin");
-                                CurrentCB.NewScanComplete(message);
-                                retVal = true; // we actually went OK
-                            }
+                            ICPenCallback CurrentCB = clientDict[client];
+                            System.Diagnostics.Trace.WriteLine("Sending text to plugin");
+                            CurrentCB.NewScanComplete(message);
+                            retVal = true; // we actually went OK
                         }
-                        catch
-                        {
-                            System.Diagnostics.Trace.WriteLine("Exception in SendTextToClients");
-                            removeClients.Add(client);
-                            // A failure on any later entry overrides an earlier success, so the result
-                            // reflects the last attempt that reached or failed a client.
-                            retVal = false;
-                        }
+                    }
+                    catch
+                    {
+                        System.Diagnostics.Trace.WriteLine("Exception in SendTextToClients");
+                        removeClients.Add(client);
+                        // A failure on any later entry overrides an earlier success, so the result
+                        // reflects the last attempt that reached or failed a client.
+                        retVal = false;
                     }
                 }
                 if (removeClients.Count > 0)
@@ -572,20 +554,17 @@ namespace QuanoRex.PluginService
             if (ServerOpen)
             {
                 List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
-                lock (clientDict)
+                lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
                 {
-                    foreach (QuanoRexClient client in clientDict.Keys)
-                    {
 
-                        try
-                        {
-                            ICPenCallback CurrentCB = clientDict[client];
-                            CurrentCB.PenConnect(connect);
-                        }
-                        catch
-                        {
-                            removeClients.Add(client);
-                        }
+                    try
+                    {
+                        ICPenCallback CurrentCB = clientDict[client];
+                        CurrentCB.PenConnect(connect);
+                    }
+                    catch
+                    {
+                        removeClients.Add(client);
                     }
                 }
                 if (removeClients.Count > 0)
@@ -609,23 +588,20 @@ namespace QuanoRex.PluginService
             if (ServerOpen)
             {
                 List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
-                lock (clientDict)
+                lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
                 {
-                    foreach (QuanoRexClient client in clientDict.Keys)
-                    {
 
-                        try
+                    try
+                    {
+                        if (clientName.ToLower().CompareTo(client.Name.ToLower()) == 0)
                         {
-                            if (clientName.ToLower().CompareTo(client.Name.ToLower()) == 0)
-                            {
-                                ICPenCallback CurrentCB = clientDict[client];
-                                CurrentCB.ActiveButton(buttonId);
-                            }
+                            ICPenCallback CurrentCB = clientDict[client];
+                            CurrentCB.ActiveButton(buttonId);
                         }
-                        catch
-                        {
-                            removeClients.Add(client);
-                        }
+                    }
+                    catch
+                    {
+                        removeClients.Add(client);
                     }
                 }
                 if (removeClients.Count > 0)
@@ -654,23 +630,20 @@ namespace QuanoRex.PluginService
             if (ServerOpen)
             {
                 List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
-                lock (clientDict)
+                lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
                 {
-                    foreach (QuanoRexClient client in clientDict.Keys)
-                    {
 
-                        try
+                    try
+                    {
+                        if (clientName.ToLower().CompareTo(client.Name.ToLower()) == 0)
                         {
-                            if (clientName.ToLower().CompareTo(client.Name.ToLower()) == 0)
-                            {
-                                ICPenCallback CurrentCB = clientDict[client];
-                                CurrentCB.ButtonDown();
-                            }
+                            ICPenCallback CurrentCB = clientDict[client];
+                            CurrentCB.ButtonDown();
                         }
-                        catch
-                        {
-                            removeClients.Add(client);
-                        }
+                    }
+                    catch
+                    {
+                        removeClients.Add(client);
                     }
                 }
                 if (removeClients.Count > 0)
@@ -841,20 +814,17 @@ namespace QuanoRex.PluginService
             List<QuanoRexClient> removeClients = new List<QuanoRexClient>();
             // Every client is pinged with no early exit, so all non-responders are removed in one
             // pass and only those that answered are returned.
-            lock (clientDict)
+            lock (clientDict) foreach (QuanoRexClient client in clientDict.Keys)
             {
-                foreach (QuanoRexClient client in clientDict.Keys)
+                try
                 {
-                    try
-                    {
-                        ICPenCallback CurrentCB = clientDict[client];
-                        CurrentCB.PingFromServer();
-                        retVal.Add(client);
-                    }
-                    catch
-                    {
-                        removeClients.Add(client);
-                    }
+                    ICPenCallback CurrentCB = clientDict[client];
+                    CurrentCB.PingFromServer();
+                    retVal.Add(client);
+                }
+                catch
+                {
+                    removeClients.Add(client);
                 }
             }
             // Remove clients
