@@ -634,10 +634,10 @@ namespace QuanoRex.Util
 
         void downloader_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
+            timer.Stop();
+            timer.Start();
             if (DownloadProgressChangedHandler != null)
             {
-                timer.Stop();
-                timer.Start();
                 DownloadProgressChangedHandler(sender, e);
             }
         }
@@ -796,6 +796,7 @@ namespace QuanoRex.Util
                 {
                     dataStream.Write(encodedBytes, 0, encodedBytes.Length);
                 }
+                objRequest.GetResponse().Close();
             }
             catch (Exception)
             {
@@ -859,8 +860,9 @@ namespace QuanoRex.Util
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                dbg_msg.traceException(ex);
             }
             return readerXML;
         }
