@@ -119,7 +119,7 @@ namespace BelleNex
 
                 if (attach.Equals(true))
                 {
-                    pd.Params.Add(new PostDataParam("attachment1", "raw.dat", attachment1, PostDataParamType.File));
+                    pd2.Params.Add(new PostDataParam("attachment1", "raw.dat", attachment1, PostDataParamType.File));
                     pd2.Params.Add(new PostDataParam("attachment2", "btmp.bmp", attachment2, PostDataParamType.File));
                     pd.Params.Add(new PostDataParam("attachment3", "SupportPrisaRex.log", attachment3, PostDataParamType.File));
                     pd.Params.Add(new PostDataParam("attachment4", "PrisaRex_unexerr.txt", attachment4, PostDataParamType.File));
@@ -130,23 +130,25 @@ namespace BelleNex
                 byte[] buffer2 = encodingRaw.GetBytes(pd2.GetPostData());
 
                 req.ContentLength = buffer.Length + (long)buffer2.Length;
+                XmlDocument xmlReply = new System.Xml.XmlDocument();
                 try
                 {
                     stream = req.GetRequestStream();
                     stream.Write(buffer, 0, buffer.Length);
                     stream.Write(buffer2, 0, buffer2.Length);
                     stream.Close();
+                    HttpWebResponse webResponse = (HttpWebResponse)req.GetResponse();
+                    using (Stream responseStream = webResponse.GetResponseStream())
+                    using (System.IO.StreamReader readStream = new System.IO.StreamReader(responseStream, GetEncoding()))
+                    {
+                        xmlReply.Load(readStream);
+                    }
                 }
                 catch (Exception)
                 {
+                    textResult.Text = "Error sending message to Quanorex Support";
+                    this.Cursor = System.Windows.Input.Cursors.Arrow;
                     return;
-                }
-                HttpWebResponse webResponse = (HttpWebResponse)req.GetResponse();
-                XmlDocument xmlReply = new System.Xml.XmlDocument();
-                using (Stream responseStream = webResponse.GetResponseStream())
-                using (System.IO.StreamReader readStream = new System.IO.StreamReader(responseStream, GetEncoding()))
-                {
-                    xmlReply.Load(readStream);
                 }
 
                 XmlNode receivedStatus = xmlReply.SelectSingleNode("/reply/status");
@@ -164,11 +166,18 @@ namespace BelleNex
                         return;
                     }
                 }
+                else
+                {
+                    textResult.Text = "Error sending message to Quanorex Support";
+                    this.Cursor = System.Windows.Input.Cursors.Arrow;
+                    return;
+                }
             }
 
             else
             {
                 System.Windows.MessageBox.Show("Please check your Internet connection!");
+                return;
             }
             clearFields();
         }
