@@ -186,9 +186,8 @@ namespace BelleNex
                  if (key.ValueCount > 0)
                  {
                      Microsoft.Win32.RegistryKey key1;
-                     key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies", true);
-                     key1.CreateSubKey("Language");
-                     key1 = key1.OpenSubKey("Language", true);
+                     key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies");
+                     key1 = key1.OpenSubKey("Language");
                      return (String)key1.GetValue("language");
                  }
                  else
@@ -258,6 +257,11 @@ namespace BelleNex
 
      public void wc_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
      {
+         if (e.Error != null || e.Cancelled)
+         {
+             MessageBox.Show(QuanoRex.Util.TextManager.GetInstance().GetText("TXT_FAILED_TO_DOWNLOAD"), "C-Pen Core", MessageBoxButton.OK);
+             return;
+         }
 
          string javaFilePath = tempPath + comboBoxTTS.SelectedItem.ToString() + ".msi";
          Process p = new Process();
