@@ -95,7 +95,7 @@ namespace BelleNex
     {
       GenDelegate dispatcherDelegate = delegate()
       {
-        this.AddOnInfoText.Text = updatingAddOnList;
+        this.AddOnInfoText.Text = "";
         // An empty result leaves previously listed add-ons in place and only shows the not-found
         // message.
         if (mAddOnList.Count > 0)
