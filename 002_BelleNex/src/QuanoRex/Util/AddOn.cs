@@ -69,7 +69,7 @@ namespace QuanoRex.Util
                         }
                         else
                         {
-                            process.StartInfo.Arguments = "/di:" + appInfo.DownloadURL + " /a:/norestart /n:" + appInfo.ApplicationName;
+                            process.StartInfo.Arguments = "/di:" + appInfo.DownloadURL + " /a:/norestart \"/n:" + appInfo.ApplicationName + "\"";
                         }
 
                         t.Join(3000);
