@@ -109,7 +109,7 @@ namespace BelleNex
                         }
                         else
                         {
-                            pc.StartInfo.Arguments = "/di:" + appObj.DownloadURL + " /a:/norestart "+ "/n:" + appObj.ApplicationName;
+                            pc.StartInfo.Arguments = "/di:" + appObj.DownloadURL + " /a:/norestart "+ "\"/n:" + appObj.ApplicationName + "\"";
                         }
                         t1.Join(3000);
                         if (t1.IsAlive)

@@ -1963,7 +1963,7 @@ namespace BelleNex
                                 }
                                 else
                                 {
-                                    process.StartInfo.Arguments = "/di:" + objApp.DownloadURL + " /siaq /n:" + objApp.ApplicationName;
+                                    process.StartInfo.Arguments = "/di:" + objApp.DownloadURL + " /siaq \"/n:" + objApp.ApplicationName + "\"";
                                 }
                                 process.Start();
                                 //Shutdown and install new version
@@ -3768,7 +3768,7 @@ namespace BelleNex
                     }
                     else
                     {
-                        process.StartInfo.Arguments = "/di:" + objApp.DownloadURL + " /a:/norestart /n:" + objApp.ApplicationName;
+                        process.StartInfo.Arguments = "/di:" + objApp.DownloadURL + " /a:/norestart \"/n:" + objApp.ApplicationName + "\"";
                     }
                     process.Start();
                 }
@@ -3801,7 +3801,7 @@ namespace BelleNex
 
                     Process process = new Process();
                     process.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + "\\JalriNixStarter.exe";
-                    process.StartInfo.Arguments = "/di:" + objApp.DownloadURL + " /a:/norestart /n:" + objApp.ApplicationName;
+                    process.StartInfo.Arguments = "/di:" + objApp.DownloadURL + " /a:/norestart \"/n:" + objApp.ApplicationName + "\"";
                     process.Start();
                 }
                 else

@@ -147,9 +147,8 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
                 {
                     if (key.ValueCount > 0)
                     {
-                        using (Microsoft.Win32.RegistryKey parentKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies", true))
-                        using (Microsoft.Win32.RegistryKey createdKey = parentKey.CreateSubKey("Language"))
-                        using (Microsoft.Win32.RegistryKey keyToSet = parentKey.OpenSubKey("Language", true))
+                        using (Microsoft.Win32.RegistryKey parentKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies"))
+                        using (Microsoft.Win32.RegistryKey keyToSet = parentKey.OpenSubKey("Language"))
                         {
                             return (String)keyToSet.GetValue("language");
                         }
