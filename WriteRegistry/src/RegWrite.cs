@@ -67,9 +67,8 @@ namespace WriteRegistry
 			{			
 				Process p				= Process.Start(info);
 				p.WaitForExit();
-				int retCode				= p.ExitCode;
 
-				return retCode;
+				return p.ExitCode;
 			}
 			catch
 			{
