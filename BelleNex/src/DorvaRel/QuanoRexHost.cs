@@ -521,12 +521,12 @@ namespace DorvaRel
         {
             if(buttonId == 2)
             {
-                if(this.onMousePad && up != (byte)0 && !this.mouseBtnDown)
+                if(this.onMousePad && up != 0 && !this.mouseBtnDown)
                 {
                     CPadWrapper.LeftButtonDown();
                     this.mouseBtnDown = true;
                 }
-                else if(this.onMousePad && up == (byte)0 && this.mouseBtnDown)
+                else if(this.onMousePad && up == 0 && this.mouseBtnDown)
                 {
                     CPadWrapper.LeftButtonUp();
                     this.mouseBtnDown = false;
@@ -541,7 +541,7 @@ namespace DorvaRel
             {
                 // Other buttons act as the scroll trigger. Releasing one sets both stop flags, so
                 // any running scroll thread ends after its current sleep.
-                if (up == (byte)0)
+                if (up == 0)
                 {
                     this.autoTriggerBtnDown = false;
                     this.stopHScrollThread = true;
@@ -659,8 +659,7 @@ namespace DorvaRel
                 if (speed <= 2)
                     speed = 2;
 
-                string debugMsg = String.Format("speed: {0}", speed);
-                Trace.WriteLine(debugMsg);
+                Trace.WriteLine(String.Format("speed: {0}", speed));
                 /*Choose proper button to scroll */
                 //Scroll up / down
                 bool scrollUp;
@@ -706,8 +705,7 @@ namespace DorvaRel
                 if (speed <= 2)
                     speed = 2;
 
-                string debugMsg = String.Format("speed: {0}", speed);
-                Trace.WriteLine(debugMsg);
+                Trace.WriteLine(String.Format("speed: {0}", speed));
 
                 bool scrollLeft;
                 // A coordinate below the middle scrolls left.
@@ -758,7 +756,7 @@ namespace DorvaRel
         {
             double Xout = -99.9, Yout = -99.9;
             //Map coordinates read from pen to coordinates of computer screen
-            if ((int)CPadWrapper.GetCoordinate(X, Xfrac, Y, Yfrac, ref Xout, ref Yout) != (int)CPadPadAPIStatus.CPAD_API_OK)
+            if (CPadWrapper.GetCoordinate(X, Xfrac, Y, Yfrac, ref Xout, ref Yout) != CPadPadAPIStatus.CPAD_API_OK)
             {
                 return;
             }
