@@ -342,14 +342,14 @@ namespace PrisaRex
 
         private static void CoordCallback(UInt32 X, UInt32 Y, UInt32 Xfrac, UInt32 Yfrac)
         {
-            Thread cbBatteryStatus = new Thread(() =>
+            Thread cbCoord = new Thread(() =>
             {
                 if (coordEvent != null)
                 {
                     coordEvent(X, Y, Xfrac, Yfrac);
                 }
             });
-            cbBatteryStatus.Start();
+            cbCoord.Start();
         }
 
 
