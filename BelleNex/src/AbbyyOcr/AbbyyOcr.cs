@@ -107,7 +107,7 @@ namespace AbbyyOcr
 	    try
 	    {
 		bool exceptionOccurred = false;
-		bool exception2Occurred = false;
+		bool dllCallThrew = false;
 
 		GenDelegate dlg = delegate()
 		    {
@@ -122,7 +122,7 @@ namespace AbbyyOcr
 			}
 			catch (Exception)
 			{
-			    exception2Occurred = true;
+			    dllCallThrew = true;
 			}
 		    };
 		System.Windows.Application.Current.Dispatcher.Invoke(dlg, null);
@@ -130,7 +130,7 @@ namespace AbbyyOcr
 		{
 		    throw new QuanoRex.QuanoRexException("Failed to set reading language to: " + language);
 		}
-		if (exception2Occurred)
+		if (dllCallThrew)
 		{
 		    throw new QuanoRex.QuanoRexException("Failed to call abbyy dll (1)");
 		}
