@@ -182,8 +182,7 @@ namespace SVOX
                               txtArray[len - 3] = 't';
                               txtFile = new string(txtArray);
 
-                              VoiceInfo voiceInst = new VoiceInfo(pilArray[i], txtFile, true);
-                              list.Add(voiceInst);
+                              list.Add(new VoiceInfo(pilArray[i], txtFile, true));
                           }
                       }
                       else 
@@ -195,8 +194,7 @@ namespace SVOX
                               txtArray[len - 3] = 't';
                               txtFile = new string(txtArray);
 
-                              VoiceInfo voiceInst = new VoiceInfo(pilArray[i], txtFile, true);
-                              list.Add(voiceInst);
+                              list.Add(new VoiceInfo(pilArray[i], txtFile, true));
                       }
                   }
                   catch (System.Exception e)
@@ -603,7 +601,7 @@ namespace SVOX
       /// </summary>
       public void Abort_Speak()
       {
-          SVOX_API_FUNC err = (SVOX_API_FUNC)SVOX_Abort(mEnginePtr, mChannelPtr);
+          SVOX_Abort(mEnginePtr, mChannelPtr);
       }
 
       /// <summary>
