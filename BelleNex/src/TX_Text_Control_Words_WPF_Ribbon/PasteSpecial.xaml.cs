@@ -48,39 +48,39 @@ namespace TX_Text_Control_Words_WPF_Ribbon
         {
             //descriptions based on the .NET documentation.
 
-            string foo = "";
+            string description = "";
 
             // Matched against the format's ToString() name, so a case label must spell the member
             // name exactly. Any other format shows "-".
             switch (this.SelectedItem.ToString())
             {
                 case "HTMLFormat":
-                    foo = "Specifies HTML format (Hypertext Markup Language).";
+                    description = "Specifies HTML format (Hypertext Markup Language).";
                     break;
                 case "Image":
-                    foo = "Specifies an image.";
+                    description = "Specifies an image.";
                     break;
                 case "PlainText":
-                    foo = "Specifies unformatted text.";
+                    description = "Specifies unformatted text.";
                     break;
                 case "RichTextFormat":
-                    foo = "Specifies RTF format (Rich Text Format).";
+                    description = "Specifies RTF format (Rich Text Format).";
                     break;
                 case "TXTextControlFormat":
-                    foo = "Specifies formatted text in the internal TX Text Control format.";
+                    description = "Specifies formatted text in the internal TX Text Control format.";
                     break;
                 case "TXTextControlImage":
-                    foo = "Specifies an image including information about how the image is \r\npositioned in the document (inline or geometrically positioned).";
+                    description = "Specifies an image including information about how the image is \r\npositioned in the document (inline or geometrically positioned).";
                     break;
                 case "TXTextControlTextframe":
-                    foo = "Specifies a TX Text Control textframe including its contents. The \r\nclipbord also contains information about how the textframe is \r\npositioned in the document (inline or geometrically positioned).";
+                    description = "Specifies a TX Text Control textframe including its contents. The \r\nclipbord also contains information about how the textframe is \r\npositioned in the document (inline or geometrically positioned).";
                     break;
                 default :
-                    foo = "-";
+                    description = "-";
                     break;
 
             }
-            return foo;
+            return description;
         }
 
         /// <summary>
