@@ -27,9 +27,9 @@ namespace TX_Text_Control_Words_WPF_Ribbon
             try
             {            
                 // A failure while enumerating keeps the entries added before it.
-                foreach (DocumentTarget targetName in tx.DocumentTargets)
+                foreach (DocumentTarget target in tx.DocumentTargets)
                 {
-                    listBoxTargets.Items.Add(targetName.TargetName);
+                    listBoxTargets.Items.Add(target.TargetName);
                 }
             }
             catch
@@ -40,11 +40,11 @@ namespace TX_Text_Control_Words_WPF_Ribbon
 
         private int GetTargetID(TXTextControl.WPF.TextControl tx, string targetName)
         {
-            foreach (DocumentTarget targetName2 in tx.DocumentTargets)
+            foreach (DocumentTarget target in tx.DocumentTargets)
             {
-                if (targetName2.TargetName == targetName)
+                if (target.TargetName == targetName)
                 {
-                    return targetName2.ID; 
+                    return target.ID; 
                 }
             }
             // Returns 0 when no target has the given name.
