@@ -110,14 +110,12 @@ namespace BelleNex.TX_Text_Control
                 sb.Append(buildDate.Minute.ToString("D2"));
                 sb.Append(":");
                 sb.Append(buildDate.Second.ToString("D2"));
-                string versionDateInfo = sb.ToString();
-                return versionDateInfo;
+                return sb.ToString();
             }
 
             private string GetQuanoRexLicenseText()
             {
-                string quanoRexLicenseText = "Copyright (c) 2001-2011 Northwind Devices Ltd and its licensors. All rights reserved.\n“C-Pen” and the “N” logotype are trademarks owned by Northwind Devices Ltd and/or its affiliates. All other trademarks are the property of their respective owners.\nRefer to the separate license agreement accepted at the installation of this software for usage terms and conditions. Notices and additional usage terms and conditions pertaining to third party material included in this software may be found in a “Read Me” filethat came with the installation of this software.\nTranslate powered by Google.";
-                return quanoRexLicenseText;
+                return "Copyright (c) 2001-2011 Northwind Devices Ltd and its licensors. All rights reserved.\n“C-Pen” and the “N” logotype are trademarks owned by Northwind Devices Ltd and/or its affiliates. All other trademarks are the property of their respective owners.\nRefer to the separate license agreement accepted at the installation of this software for usage terms and conditions. Notices and additional usage terms and conditions pertaining to third party material included in this software may be found in a “Read Me” filethat came with the installation of this software.\nTranslate powered by Google.";
             }
 
             private void btnUpdate_Click(object sender, RoutedEventArgs e)
