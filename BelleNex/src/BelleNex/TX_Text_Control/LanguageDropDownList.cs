@@ -60,7 +60,7 @@ namespace BelleNex.TX_Text_Control
 
     public void AddLanguageToShortListClick()
     {
-      ShortLangListDialog availableLang = new ShortLangListDialog();
+      ShortLangListDialog dialog = new ShortLangListDialog();
       List<string> availableLangList = new List<string>();
       availableLangList.AddRange(AbbyyLangManager.GetInstance().GetAllAvalibleLanguages2());
       availableLangList.Sort();
@@ -78,14 +78,14 @@ namespace BelleNex.TX_Text_Control
         }
       }
 
-      availableLang.availableLangList.Items.Clear();
-      availableLang.availableLangList.ItemsSource = langChecklist;
+      dialog.availableLangList.Items.Clear();
+      dialog.availableLangList.ItemsSource = langChecklist;
 
-      availableLang.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-      availableLang.Topmost = true;
+      dialog.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+      dialog.Topmost = true;
 
       // Check states are read back from langChecklist after this modal dialog closes.
-      availableLang.ShowDialog();
+      dialog.ShowDialog();
 
       // Update profile if new languages were added
       {
@@ -164,9 +164,9 @@ namespace BelleNex.TX_Text_Control
 
   public class Node
   {
-    public Node(String n)
+    public Node(String title)
     {
-      this.Title = n;
+      this.Title = title;
     }
     public String Title { get; set; }
 
