@@ -529,9 +529,9 @@ namespace BelleNex
             }
 
         }
-        public void SetInstalledTTSVocies(string s)
+        public void SetInstalledTTSVocies(string voiceName)
         {
-            if (s.Equals(TextManager.GetInstance().GetText("TXT_TTS_QUIET")))
+            if (voiceName.Equals(TextManager.GetInstance().GetText("TXT_TTS_QUIET")))
             {
                 Settings.CurAppSettings.TtsEnabledGlobal = false;
                 Settings.CurAppSettings.TtsVoiceGlobal = "-1";
@@ -542,7 +542,7 @@ namespace BelleNex
             }
             else
             {
-                if (s.Equals(TextManager.GetInstance().GetText("TXT_TTS_DOWNLOAD_VOICES_BTN")))
+                if (voiceName.Equals(TextManager.GetInstance().GetText("TXT_TTS_DOWNLOAD_VOICES_BTN")))
                 {
                     Process.Start(TextManager.GetInstance().GetText("URL_TTS_DOWNLOAD_VOICES"));
                     return;
@@ -552,7 +552,7 @@ namespace BelleNex
                     IList<VoiceInfo> availableTTSVoices = SVOXWrapper.GetInstalledVoices();
                     foreach (VoiceInfo availableTtsVoice in availableTTSVoices)
                     {
-                        if (availableTtsVoice.getReadableName().Equals(s))
+                        if (availableTtsVoice.getReadableName().Equals(voiceName))
                         {
                             Settings.CurAppSettings.TtsVoiceGlobal = availableTtsVoice.Id;
                             App.TheWindow.GlobalTTSVoice = availableTtsVoice;
@@ -612,13 +612,13 @@ namespace BelleNex
             }
             else // for "longtext" translations.
             {
-                System.Windows.Forms.WebBrowser webBrowser1 = new System.Windows.Forms.WebBrowser();
+                System.Windows.Forms.WebBrowser webBrowser = new System.Windows.Forms.WebBrowser();
 
                 translate_To = languagePair;
                 string url = string.Format("http://www.google.com/translate_t?hl=en&ie=UTF8&text={0}&langpair={1}", WebUtility.UrlEncode(input), translate_To);
 
-                webBrowser1.GoToWebpage(url);
-                webBrowser1.Show();
+                webBrowser.GoToWebpage(url);
+                webBrowser.Show();
                 
 
 
@@ -658,13 +658,13 @@ namespace BelleNex
 
         public static int CountWords(string s)
         {
-            int c = 0;
+            int count = 0;
             if (s != null)
             {
                 MatchCollection collection = Regex.Matches(s, @"[\S]+");
-                c = collection.Count;
+                count = collection.Count;
             }
-            return c;
+            return count;
         }
 
         private void PopulateLanguageList()
@@ -805,8 +805,8 @@ namespace BelleNex
             NewVolume = NewVolume & 0x0000ffff;
             UInt32 NewVolumeAllChannels = (((UInt32)NewVolume) & 0x0000ffff) | (((UInt32)NewVolume) << 16);
            
-            int ret2 = WindowsMedia.WaveOutSetVolume(IntPtr.Zero, NewVolumeAllChannels);
-            Console.WriteLine(ret2);
+            int result = WindowsMedia.WaveOutSetVolume(IntPtr.Zero, NewVolumeAllChannels);
+            Console.WriteLine(result);
         }
 #region Menu Selections Tab Fenster
 
@@ -952,11 +952,11 @@ namespace BelleNex
         private void ShowRightClickMenu(object sender, System.Windows.Forms.MouseEventArgs e)
         {
            
-            System.Windows.Forms.RichTextBox _rtfPtr = null;
+            System.Windows.Forms.RichTextBox richTextBox = null;
 
             if (sender is System.Windows.Forms.RichTextBox)
             {
-                _rtfPtr = sender as System.Windows.Forms.RichTextBox; 
+                richTextBox = sender as System.Windows.Forms.RichTextBox; 
             }
 
             rightClickMenuItem_Copy.Enabled = true;
@@ -975,7 +975,7 @@ namespace BelleNex
                 rightClickMenuItem_Cut.Enabled = false;
             }
 
-            rightClickMenu.Show((System.Windows.Forms.Control)_rtfPtr, e.Location); 
+            rightClickMenu.Show((System.Windows.Forms.Control)richTextBox, e.Location); 
         }
 
         private void rightClickMenuItem_Translate_Click(object sender, EventArgs e)
@@ -989,8 +989,8 @@ namespace BelleNex
             if (System.Windows.Clipboard.ContainsText()) 
             {
             
-                string _comparestring = System.Windows.Clipboard.GetText(System.Windows.TextDataFormat.Text);
-                if (_comparestring != null && _comparestring.Length > 0)
+                string clipboardText = System.Windows.Clipboard.GetText(System.Windows.TextDataFormat.Text);
+                if (clipboardText != null && clipboardText.Length > 0)
                 {
 
                         
@@ -1003,8 +1003,8 @@ namespace BelleNex
                             rtfEdit.SelectedText = "";
                         }
 
-                        rtfEdit.SelectedText = _comparestring; 
-                        rtfEdit.SelectionStart = currentStartIndex + _comparestring.Length;
+                        rtfEdit.SelectedText = clipboardText; 
+                        rtfEdit.SelectionStart = currentStartIndex + clipboardText.Length;
                         rtfEdit.SelectionLength = 0;
 
 
