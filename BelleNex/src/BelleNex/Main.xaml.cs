@@ -661,8 +661,7 @@ namespace BelleNex
             int count = 0;
             if (s != null)
             {
-                MatchCollection collection = Regex.Matches(s, @"[\S]+");
-                count = collection.Count;
+                count = Regex.Matches(s, @"[\S]+").Count;
             }
             return count;
         }
@@ -803,7 +802,7 @@ namespace BelleNex
             UInt32 NewVolume = (uint)newValue;
             // set NewVolume (range: 0 - 65535) for both stereo channels and return the
             NewVolume = NewVolume & 0x0000ffff;
-            UInt32 NewVolumeAllChannels = (((UInt32)NewVolume) & 0x0000ffff) | (((UInt32)NewVolume) << 16);
+            UInt32 NewVolumeAllChannels = (NewVolume & 0x0000ffff) | (NewVolume << 16);
            
             int result = WindowsMedia.WaveOutSetVolume(IntPtr.Zero, NewVolumeAllChannels);
             Console.WriteLine(result);
@@ -850,8 +849,7 @@ namespace BelleNex
 
         private void TabSelectionChange(object sender, SelectionChangedEventArgs e)
         {
-            System.Collections.IList items = e.AddedItems;
-            foreach (var item in items)
+            foreach (var item in e.AddedItems)
             {
                 if (item.ToString().Contains("Home"))
                 {
@@ -975,7 +973,7 @@ namespace BelleNex
                 rightClickMenuItem_Cut.Enabled = false;
             }
 
-            rightClickMenu.Show((System.Windows.Forms.Control)richTextBox, e.Location); 
+            rightClickMenu.Show(richTextBox, e.Location); 
         }
 
         private void rightClickMenuItem_Translate_Click(object sender, EventArgs e)
