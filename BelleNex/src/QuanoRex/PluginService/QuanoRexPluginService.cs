@@ -875,8 +875,7 @@ namespace QuanoRex.PluginService
         /// <returns></returns>
         public IList<BelleNex.Util.VoiceInfo> GetTTSVoices()
         {
-            IList<BelleNex.Util.VoiceInfo> retVal = SVOX.SVOXWrapper.GetInstalledVoices();
-            return retVal;
+            return SVOX.SVOXWrapper.GetInstalledVoices();
         }
 
         // string should match VoiceInfo.Name_en e.g "Mary English".
