@@ -48,8 +48,7 @@ namespace QuanoRex.Util
 
             LogException(logMsg);
 
-            MessageBoxResult res = QuanoRexMessageBox.ShowUnexpectedError(errorMsg);
-            return res;
+            return QuanoRexMessageBox.ShowUnexpectedError(errorMsg);
         }
 
         /// <summary>
