@@ -150,8 +150,8 @@ namespace QuanoRex.Util
 						string[] items = line.Split(sep, 2);
 						if (items.Length == 2)
 						{
-							string id = (String)items[0];
-							string text = (String)items[1];
+							string id = items[0];
+							string text = items[1];
 
 							// The first definition of an id wins, and later duplicates are
 							// ignored. Ids are not trimmed, so "KEY =x" is stored as "KEY ".
@@ -252,13 +252,13 @@ namespace QuanoRex.Util
                         string[] items = line.Split(sep, 2);
                         if (items.Length == 2)
                         {
-                            string id = (String)items[0];
+                            string id = items[0];
 
                             // A linear scan that stops at the first match, which is the same
                             // first-wins rule the cache uses.
                             if (id != null && id.ToUpper().Equals(inTextId))
                             {
-                                text = (String)items[1];
+                                text = items[1];
                                 break;
                             }
 
