@@ -187,8 +187,7 @@ namespace QuanoRex.Util
 		{
 			// The English file is read and scanned again on every cache miss; the English text is
 			// not cached.
-			string txt = PrivateGetTextBeforeInit(inTextId, Constants.TextLanguage.en);
-			return txt;
+			return PrivateGetTextBeforeInit(inTextId, Constants.TextLanguage.en);
 		}
 
 		/// <summary>
