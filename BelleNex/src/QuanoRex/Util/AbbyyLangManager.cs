@@ -253,23 +253,23 @@ namespace QuanoRex.Util {
 				}
 				try 
 				{
-					string tmpStr = sr.ReadLine();
-					while ( tmpStr != null ) 
+					string line = sr.ReadLine();
+					while ( line != null ) 
 					{
-						string splitChar1 = "\"";
-						char[] splitCharArr1 = splitChar1.ToCharArray();
+						string quote = "\"";
+						char[] quoteChars = quote.ToCharArray();
 						// Lines starting with #, rem (any case), ; or // are comments.
-						if (!tmpStr.StartsWith("#") && !tmpStr.ToLower().StartsWith("rem") && !tmpStr.StartsWith(";") && !tmpStr.StartsWith("//"))
+						if (!line.StartsWith("#") && !line.ToLower().StartsWith("rem") && !line.StartsWith(";") && !line.StartsWith("//"))
 						{
 							// Splits on double quotes into at most 5 parts. For a line like KEY
 							// "Name" "engine" rest, part 1 is the display name and part 3 the
 							// engine name. Lines with fewer quotes are skipped.
-							string[] tmpStrArr2 = tmpStr.Split(splitCharArr1, 5);
-							if (tmpStrArr2.Length == 5) 
+							string[] parts = line.Split(quoteChars, 5);
+							if (parts.Length == 5) 
 							{
-								string key = tmpStrArr2[0];
-								string langStr = tmpStrArr2[1];
-								string abbyyLang = tmpStrArr2[3];
+								string key = parts[0];
+								string langStr = parts[1];
+								string abbyyLang = parts[3];
 								if (key != null && key.Length > 0) 
 								{
 									key = key.Trim().ToUpper();
@@ -283,7 +283,7 @@ namespace QuanoRex.Util {
 								}
 							}
 						}
-						tmpStr = sr.ReadLine();
+						line = sr.ReadLine();
 					}
 				}
 				catch 
