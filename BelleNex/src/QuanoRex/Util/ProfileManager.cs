@@ -51,7 +51,7 @@ namespace QuanoRex.Util
           
         private static void Initialize()
         {
-            var isfileExist = false;
+            var loadFailed = false;
             var name = QuanoRex.Util.UserData.GetUserDataPathIncVersion() + "PrisaRexProfiles";
 
             if (File.Exists(name))
@@ -69,7 +69,7 @@ namespace QuanoRex.Util
                 }
                 catch (Exception ex)
                 {
-                    isfileExist = true;
+                    loadFailed = true;
                     if (stream != null)
                         stream.Close();
                     BelleNex.App.TheWindow.ShowCannotLoadFileDialog(ex);
@@ -87,7 +87,7 @@ namespace QuanoRex.Util
                 singleton.SaveProfiles();
             }
 
-            if (!isfileExist && singleton.profiles.Count ==0)
+            if (!loadFailed && singleton.profiles.Count ==0)
             {
                 singleton.CreateNewProfile("default");
                 singleton.SaveProfiles();
