@@ -402,10 +402,10 @@ namespace QuanoRex.Util
 
             bool isAdded = false;
 
-            System.Collections.Generic.IList<string> retList = GetWindowsCultureLangForAbbyy();
+            System.Collections.Generic.IList<string> langNames = GetWindowsCultureLangForAbbyy();
 
 
-            foreach(string currentInputLanguage in retList) {
+            foreach(string currentInputLanguage in langNames) {
                 int intId = AbbyyLangManager.GetInstance().GetAbbyyIntId(currentInputLanguage);
                 if(intId != -1) {
                     isAdded = true;
