@@ -150,8 +150,8 @@ namespace QuanoRex.Util
 						string[] items = line.Split(sep, 2);
 						if (items.Length == 2)
 						{
-							string id = (String)items[0];
-							string text = (String)items[1];
+							string id = items[0];
+							string text = items[1];
 
 							// The first definition of an id wins, and later duplicates are
 							// ignored. Ids are not trimmed, so "KEY =x" is stored as "KEY ".
@@ -187,8 +187,7 @@ namespace QuanoRex.Util
 		{
 			// The English file is read and scanned again on every cache miss; the English text is
 			// not cached.
-			string txt = PrivateGetTextBeforeInit(inTextId, Constants.TextLanguage.en);
-			return txt;
+			return PrivateGetTextBeforeInit(inTextId, Constants.TextLanguage.en);
 		}
 
 		/// <summary>
@@ -252,13 +251,13 @@ namespace QuanoRex.Util
                         string[] items = line.Split(sep, 2);
                         if (items.Length == 2)
                         {
-                            string id = (String)items[0];
+                            string id = items[0];
 
                             // A linear scan that stops at the first match, which is the same
                             // first-wins rule the cache uses.
                             if (id != null && id.ToUpper().Equals(inTextId))
                             {
-                                text = (String)items[1];
+                                text = items[1];
                                 break;
                             }
 
