@@ -48,10 +48,10 @@ namespace JalriNixStarter.Util
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="obj">Reference to the Windows Form</param>
-        public Installer(ISynchronizeInvoke obj)
+        /// <param name="syncobj">Reference to the Windows Form</param>
+        public Installer(ISynchronizeInvoke syncobj)
         {
-            Initialize(obj);
+            Initialize(syncobj);
         }
 
         /// <summary>
@@ -140,36 +140,36 @@ namespace JalriNixStarter.Util
         {
             try
             {
-                Process proc1 = new Process();
-                proc1.StartInfo.FileName = InstallerFileName;
-                proc1.StartInfo.CreateNoWindow = true;
+                Process installerProcess = new Process();
+                installerProcess.StartInfo.FileName = InstallerFileName;
+                installerProcess.StartInfo.CreateNoWindow = true;
                 // MSI arguments os default managed UAC issues:        /quiet /norestart
                 if (InstallerArguments != null)
                 {
                     String args = "";
-                    foreach (String a in InstallerArguments)
+                    foreach (String argument in InstallerArguments)
                     {
-                        args += a;
+                        args += argument;
                         args += " ";
                     }
-                    proc1.StartInfo.Arguments = args;
+                    installerProcess.StartInfo.Arguments = args;
                 }
                 else
                 {
-                    proc1.StartInfo.Arguments = "/quiet /norestart";
+                    installerProcess.StartInfo.Arguments = "/quiet /norestart";
                 }
 
-                proc1.Start();
+                installerProcess.Start();
                 // No timeout here; the timer or CancelInstall cancels the worker, which then kills the installer
-                while (!proc1.WaitForExit(500))
+                while (!installerProcess.WaitForExit(500))
                 {
                     if (bgw.CancellationPending)
                     {
-                        proc1.Kill();
+                        installerProcess.Kill();
                     }
                 }
-                e.Result = proc1.ExitCode;
-                proc1.Dispose();
+                e.Result = installerProcess.ExitCode;
+                installerProcess.Dispose();
             }
             catch (Exception ex)
             {
@@ -186,21 +186,21 @@ namespace JalriNixStarter.Util
             try
             {
                 Trace.WriteLine("StartInstallProcessAndReturn");
-                Process proc1 = new Process();
+                Process installerProcess = new Process();
                 Trace.WriteLine(InstallerFileName);
-                proc1.StartInfo.FileName = InstallerFileName;
+                installerProcess.StartInfo.FileName = InstallerFileName;
                 if (InstallerArguments != null)
                 {
                     String args = "";
-                    foreach (String a in InstallerArguments)
+                    foreach (String argument in InstallerArguments)
                     {
-                        args += a;
+                        args += argument;
                         args += " ";
                     }
-                    proc1.StartInfo.Arguments = args;
+                    installerProcess.StartInfo.Arguments = args;
                 }
-                Trace.WriteLine(proc1.StartInfo.Arguments);
-                proc1.Start();
+                Trace.WriteLine(installerProcess.StartInfo.Arguments);
+                installerProcess.Start();
             }
             catch (Exception ex)
             {
