@@ -96,8 +96,8 @@ namespace JalriNixStarter
             {
                 if (CurAppSettings.ApplicationLanguage == 1)//Default
                 {
-                    System.Globalization.CultureInfo culInfo1 = System.Windows.Input.InputLanguageManager.Current.CurrentInputLanguage;
-                    switch (culInfo1.TwoLetterISOLanguageName)
+                    System.Globalization.CultureInfo inputLanguage = System.Windows.Input.InputLanguageManager.Current.CurrentInputLanguage;
+                    switch (inputLanguage.TwoLetterISOLanguageName)
                     {
                         case "sv":
                             CurAppSettings.ApplicationLanguage = (int)QuanoRex.Util.Constants.TextLanguage.sv;
@@ -179,7 +179,7 @@ namespace JalriNixStarter
                             this.Visibility = System.Windows.Visibility.Visible;
                             System.Version verFromCurAsm = curAssemb.Version;
                             String curAppVer = verFromCurAsm.ToString();
-                            String downIflAppVer = appInfoObj.Version;
+                            String latestAppVer = appInfoObj.Version;
 
                             // Enable buttons
                             button_Info.IsEnabled = true;
@@ -191,11 +191,11 @@ namespace JalriNixStarter
                             this.textBox_CurrentVer.Visibility = System.Windows.Visibility.Visible;
                             this.textBox_LatestVer.Visibility = System.Windows.Visibility.Visible;
                             this.textBox_CurrentVer.Text = curAppVer;
-                            this.textBox_LatestVer.Text = downIflAppVer;
-                            if (downIflAppVer != null)
+                            this.textBox_LatestVer.Text = latestAppVer;
+                            if (latestAppVer != null)
                             {
-                                System.Version downIfVer = new System.Version(downIflAppVer);
-                                if (downIfVer > verFromCurAsm)
+                                System.Version latestVer = new System.Version(latestAppVer);
+                                if (latestVer > verFromCurAsm)
                                 {
                                     this.Visibility = System.Windows.Visibility.Visible;
                                 }
@@ -300,7 +300,7 @@ namespace JalriNixStarter
                                     installer.StartInstall();
                                 }
                             }
-                            catch (Exception ex1)
+                            catch (Exception ex)
                             {
                                 this.DoAfterDownloadInstall();
                                 label_Info.Content = TextManager.GetInstance().GetText("TXT_STARTER_INSTALL_FAILED");
@@ -415,9 +415,9 @@ namespace JalriNixStarter
         /// </summary>
         private void button_Download_Click(object sender, RoutedEventArgs e)
         {
-            TextManager txt1 = TextManager.GetInstance();
-            String message = txt1.GetText("TXT_STARTER_ASKIFDOWNLOAD");
-            String caption = txt1.GetText("TXT_STARTER_ASKIFDOWNLOAD_CAPTION");
+            TextManager textMgr = TextManager.GetInstance();
+            String message = textMgr.GetText("TXT_STARTER_ASKIFDOWNLOAD");
+            String caption = textMgr.GetText("TXT_STARTER_ASKIFDOWNLOAD_CAPTION");
 
             MessageBoxResult result = MessageBox.Show(message, caption, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes);
             if (MessageBoxResult.Yes == result)
@@ -543,7 +543,7 @@ namespace JalriNixStarter
         {
             bool handledArgs = false;
 
-            ApplicationInfoObject appInfoObj = new ApplicationInfoObject();
+            ApplicationInfoObject downloadInfo = new ApplicationInfoObject();
             String[] args = System.Environment.GetCommandLineArgs();
             installerArgList = null;
 
@@ -554,7 +554,7 @@ namespace JalriNixStarter
                     // Download & Install Arguments
                     if (s.StartsWith("/di:") && s.Length > 4)
                     {
-                        appInfoObj.DownloadURL = s.Substring(4);
+                        downloadInfo.DownloadURL = s.Substring(4);
                     }
 
                     // Installer Arguments
@@ -607,7 +607,7 @@ namespace JalriNixStarter
                     }
                 }
 
-                if (appInfoObj.DownloadURL != null && appInfoObj.DownloadURL.Length > 0)
+                if (downloadInfo.DownloadURL != null && downloadInfo.DownloadURL.Length > 0)
                 {
                     // Make visible
                     this.Visibility = System.Windows.Visibility.Visible;
@@ -619,7 +619,7 @@ namespace JalriNixStarter
                     
 
                     handledArgs = true;
-                    DoDownloadAndInstall(appInfoObj, installerArgList);
+                    DoDownloadAndInstall(downloadInfo, installerArgList);
                 }
             }
 
