@@ -83,40 +83,40 @@ namespace BelleNex
             MessageBoxResult res = MessageBox.Show(message, "C-Pen Core", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (res == MessageBoxResult.Yes)
             {
-                Cursor tmp = this.Cursor;
+                Cursor previousCursor = this.Cursor;
                 try
                 {
                     this.Cursor = System.Windows.Input.Cursors.Wait;
                     QuanoRexWebComm commObj = new QuanoRexWebComm(null);
                     if (appObj != null)
                     {
-                        Thread t1;
-                        t1 = new Thread(delegate()
+                        Thread counterThread;
+                        counterThread = new Thread(delegate()
                         {
                             commObj.IncreaseAddonWebCounter(appObj.Id);
                         });
-                        t1.Start();
+                        counterThread.Start();
                         
                         string newversion = appObj.Version;
                         TextManager texts = TextManager.GetInstance();
 
-                        System.Diagnostics.Process pc = new System.Diagnostics.Process();
+                        System.Diagnostics.Process starterProcess = new System.Diagnostics.Process();
 
-                        pc.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + "\\" + "JalriNixStarter.exe";
+                        starterProcess.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + "\\" + "JalriNixStarter.exe";
                         if(appObj.Extra1!=null && appObj.Extra1.Length>0)
                         {
-                            pc.StartInfo.Arguments = "/di:" + appObj.DownloadURL + " " + appObj.Extra1;
+                            starterProcess.StartInfo.Arguments = "/di:" + appObj.DownloadURL + " " + appObj.Extra1;
                         }
                         else
                         {
-                            pc.StartInfo.Arguments = "/di:" + appObj.DownloadURL + " /a:/norestart "+ "\"/n:" + appObj.ApplicationName + "\"";
+                            starterProcess.StartInfo.Arguments = "/di:" + appObj.DownloadURL + " /a:/norestart "+ "\"/n:" + appObj.ApplicationName + "\"";
                         }
-                        t1.Join(3000);
-                        if (t1.IsAlive)
+                        counterThread.Join(3000);
+                        if (counterThread.IsAlive)
                         {
-                            t1.Abort();
+                            counterThread.Abort();
                         }
-                        pc.Start();
+                        starterProcess.Start();
 
                         GenDelegate delInstallStart = delegate ()
                         {
@@ -139,7 +139,7 @@ namespace BelleNex
                     message = message + "\n" + ex.Message;
                     MessageBox.Show(message, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning, System.Windows.MessageBoxResult.No);
                 }
-                this.Cursor = tmp;
+                this.Cursor = previousCursor;
             }
         }
 
