@@ -185,10 +185,10 @@ namespace BelleNex
              {
                  if (key.ValueCount > 0)
                  {
-                     Microsoft.Win32.RegistryKey key1;
-                     key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies");
-                     key1 = key1.OpenSubKey("Language");
-                     return (String)key1.GetValue("language");
+                     Microsoft.Win32.RegistryKey subKey;
+                     subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\C Technologies");
+                     subKey = subKey.OpenSubKey("Language");
+                     return (String)subKey.GetValue("language");
                  }
                  else
                  {
@@ -219,9 +219,9 @@ namespace BelleNex
          {
              this.Cursor = Cursors.Wait;
 
-             var res = new QuanoRex.Util.QuanoRexWebComm(null);
+             var webComm = new QuanoRex.Util.QuanoRexWebComm(null);
 
-             QuanoRex.Util.ApplicationInfoObject appInfo = res.GetTalteNixApplicationInfoById(selected_language);
+             QuanoRex.Util.ApplicationInfoObject appInfo = webComm.GetTalteNixApplicationInfoById(selected_language);
 
              if (appInfo != null)
              {
@@ -263,12 +263,12 @@ namespace BelleNex
              return;
          }
 
-         string javaFilePath = tempPath + comboBoxTTS.SelectedItem.ToString() + ".msi";
+         string installerPath = tempPath + comboBoxTTS.SelectedItem.ToString() + ".msi";
          Process p = new Process();
 
          p.StartInfo = new ProcessStartInfo()
          {
-             FileName = javaFilePath
+             FileName = installerPath
          };
          p.Start();          
          p.WaitForExit();
@@ -288,8 +288,7 @@ namespace BelleNex
 
      public bool IsUserAdmin()
      {
-         bool res = IsUserAnAdmin();
-         return res;
+         return IsUserAnAdmin();
       }
 
 
