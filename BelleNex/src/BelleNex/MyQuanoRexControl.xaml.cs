@@ -140,11 +140,11 @@ namespace BelleNex
                     this.MV_NoConnectionTextBlock.Visibility = System.Windows.Visibility.Hidden;
                     dbg_msg.trace(string.Format("MyQuanoRexControl serial nr: {0}", this.SerialTextBlock.Text));
 
-                    System.Timers.Timer t = new System.Timers.Timer();
-                    t.Elapsed += new System.Timers.ElapsedEventHandler(tmp_Elapsed);
-                    t.Interval = 2000;
-                    t.AutoReset = false;
-                    t.Start();
+                    System.Timers.Timer refreshTimer = new System.Timers.Timer();
+                    refreshTimer.Elapsed += new System.Timers.ElapsedEventHandler(refreshTimer_Elapsed);
+                    refreshTimer.Interval = 2000;
+                    refreshTimer.AutoReset = false;
+                    refreshTimer.Start();
                     this.SerialTextBlock.Text = App.TheWindow.GetPenSerialNr();
                     this.PenVersionTextBlock.Text = App.TheWindow.GetPenVersion();
                     this.BatteryStatusTextBlock.Text = App.TheWindow.BatteryStatus;
@@ -159,7 +159,7 @@ namespace BelleNex
             this.Dispatcher.Invoke(del);
         }
 
-        void tmp_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        void refreshTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             GenDelegate sd2 = delegate {
                 this.SerialTextBlock.Text = App.TheWindow.GetPenSerialNr();
@@ -416,9 +416,9 @@ namespace BelleNex
                     dbg_msg.trace("Shutdown()");
                     try
                     {
-                        System.Diagnostics.Process cpsa = new System.Diagnostics.Process();
-                        cpsa.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + System.IO.Path.DirectorySeparatorChar + "JalriNixStarter.exe";
-                        cpsa.Start();
+                        System.Diagnostics.Process starterProcess = new System.Diagnostics.Process();
+                        starterProcess.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + System.IO.Path.DirectorySeparatorChar + "JalriNixStarter.exe";
+                        starterProcess.Start();
                     }
                     catch (Exception ex)
                     {
@@ -451,9 +451,9 @@ namespace BelleNex
                 dbg_msg.trace("Shutdown()");
                 try
                 {
-                    System.Diagnostics.Process cpsa = new System.Diagnostics.Process();
-                    cpsa.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + System.IO.Path.DirectorySeparatorChar + "JalriNixStarter.exe";
-                    cpsa.Start();
+                    System.Diagnostics.Process starterProcess = new System.Diagnostics.Process();
+                    starterProcess.StartInfo.FileName = MainWindow.GetExecutingApplicationFolder() + System.IO.Path.DirectorySeparatorChar + "JalriNixStarter.exe";
+                    starterProcess.Start();
                 }
                 catch (Exception ex)
                 {
