@@ -23,8 +23,7 @@ namespace BelleNex
             
             // A null property name sorts the string items themselves. Only the available list is
             // sorted, while the selected list keeps the order later sent to the profile.
-            SortDescription clientSort2 = new SortDescription(null, ListSortDirection.Ascending);
-            AvailableLangLB.Items.SortDescriptions.Add(clientSort2);
+            AvailableLangLB.Items.SortDescriptions.Add(new SortDescription(null, ListSortDirection.Ascending));
         }
 
         /// <summary>
@@ -115,13 +114,13 @@ namespace BelleNex
         /// </summary>
         private void listbox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ListBox foo = (ListBox)sender;
-            this.dragSource = foo;
-            object data = OcrSettingsControl.GetObjectDataFromPoint(foo, e.GetPosition(foo));
+            ListBox listBox = (ListBox)sender;
+            this.dragSource = listBox;
+            object data = OcrSettingsControl.GetObjectDataFromPoint(listBox, e.GetPosition(listBox));
             if (data != null)
             {
                 this.dragType = data.GetType();
-                DragDrop.DoDragDrop(foo, data, DragDropEffects.Copy | DragDropEffects.Move);
+                DragDrop.DoDragDrop(listBox, data, DragDropEffects.Copy | DragDropEffects.Move);
                 ApplyLangSettingsToProfile();
             }
         }
