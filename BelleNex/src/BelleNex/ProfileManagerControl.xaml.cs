@@ -96,7 +96,7 @@ namespace BelleNex
         {
             dbg_msg.trace("UpdateProfilesGUI");
 
-            GenDelegate dlgShowActiveProfileTab = () =>
+            GenDelegate dlgUpdateProfiles = () =>
                 {
                     foreach (TabItem actTabItem in ProfilesTabCtl.Items)
                     {
@@ -105,7 +105,7 @@ namespace BelleNex
                     }
                 };
 
-            Dispatcher.BeginInvoke(dlgShowActiveProfileTab, System.Windows.Threading.DispatcherPriority.Normal, null);
+            Dispatcher.BeginInvoke(dlgUpdateProfiles, System.Windows.Threading.DispatcherPriority.Normal, null);
         }
 
         public double MaxHeightForTabCtrlItems
