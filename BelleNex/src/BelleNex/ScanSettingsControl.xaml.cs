@@ -179,8 +179,8 @@ namespace BelleNex
             GenDelegate del = delegate()
             {
                 int mode = Convert.ToInt32(((RadioButton)sender).Tag);
-                FunctionButtonMode.FunctionButtonBehavior crm = (FunctionButtonMode.FunctionButtonBehavior)mode;
-                this.Profile.ButtonMode = new FunctionButtonMode(crm);
+                FunctionButtonMode.FunctionButtonBehavior behavior = (FunctionButtonMode.FunctionButtonBehavior)mode;
+                this.Profile.ButtonMode = new FunctionButtonMode(behavior);
 
                 // Tag 5 is the paste-text behaviour. Only that choice enables the paste box; every
                 // other choice dims it to half opacity and disables it.
@@ -212,8 +212,8 @@ namespace BelleNex
             GenDelegate del = delegate()
             {
                 int mode = Convert.ToInt32(((RadioButton)sender).Tag);
-                TextStrokeSeparatorMode.TextStrokeSeparator crm = (TextStrokeSeparatorMode.TextStrokeSeparator)mode;
-                this.Profile.TextSepMode = new TextStrokeSeparatorMode(crm);
+                TextStrokeSeparatorMode.TextStrokeSeparator separator = (TextStrokeSeparatorMode.TextStrokeSeparator)mode;
+                this.Profile.TextSepMode = new TextStrokeSeparatorMode(separator);
             };
             Dispatcher.BeginInvoke(del, DispatcherPriority.Normal, new object[0]);
         }
