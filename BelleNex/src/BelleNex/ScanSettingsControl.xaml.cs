@@ -184,7 +184,7 @@ namespace BelleNex
 
                 // Tag 5 is the paste-text behaviour. Only that choice enables the paste box; every
                 // other choice dims it to half opacity and disables it.
-                if (Convert.ToInt32(((RadioButton)sender).Tag) == 5) // Paste Text was selected
+                if (Convert.ToInt32(((RadioButton)sender).Tag) == (int)FunctionButtonMode.FunctionButtonBehavior.STRING) // Paste Text was selected
                 {
                     PasteTextDockPanel.Opacity = 1;
                     PasteTextDockPanel.IsEnabled = true;
