@@ -107,7 +107,7 @@ namespace BelleNex
 
                 req.Method = "POST";
                 PostData pd = new PostData();
-                PostData pd2 = new PostData();
+                PostData rawPostData = new PostData();
                 Encoding encoding = Encoding.UTF8;	// extra encoding for UC strings!
                 Encoding encodingRaw = Encoding.Default;
                 Stream stream = null;
@@ -119,23 +119,23 @@ namespace BelleNex
 
                 if (attach.Equals(true))
                 {
-                    pd2.Params.Add(new PostDataParam("attachment1", "raw.dat", attachment1, PostDataParamType.File));
-                    pd2.Params.Add(new PostDataParam("attachment2", "btmp.bmp", attachment2, PostDataParamType.File));
+                    rawPostData.Params.Add(new PostDataParam("attachment1", "raw.dat", attachment1, PostDataParamType.File));
+                    rawPostData.Params.Add(new PostDataParam("attachment2", "btmp.bmp", attachment2, PostDataParamType.File));
                     pd.Params.Add(new PostDataParam("attachment3", "SupportPrisaRex.log", attachment3, PostDataParamType.File));
                     pd.Params.Add(new PostDataParam("attachment4", "PrisaRex_unexerr.txt", attachment4, PostDataParamType.File));
                 }
-                pd2.Params.Add(new PostDataParam("attachment5", attachment5_safeName, attachment5, PostDataParamType.File));
+                rawPostData.Params.Add(new PostDataParam("attachment5", attachment5_safeName, attachment5, PostDataParamType.File));
 
                 byte[] buffer = encoding.GetBytes(pd.GetPostData());
-                byte[] buffer2 = encodingRaw.GetBytes(pd2.GetPostData());
+                byte[] rawBuffer = encodingRaw.GetBytes(rawPostData.GetPostData());
 
-                req.ContentLength = buffer.Length + (long)buffer2.Length;
+                req.ContentLength = buffer.Length + (long)rawBuffer.Length;
                 XmlDocument xmlReply = new System.Xml.XmlDocument();
                 try
                 {
                     stream = req.GetRequestStream();
                     stream.Write(buffer, 0, buffer.Length);
-                    stream.Write(buffer2, 0, buffer2.Length);
+                    stream.Write(rawBuffer, 0, rawBuffer.Length);
                     stream.Close();
                     HttpWebResponse webResponse = (HttpWebResponse)req.GetResponse();
                     using (Stream responseStream = webResponse.GetResponseStream())
@@ -322,17 +322,17 @@ namespace BelleNex
 
         private void browse_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-            openFileDialog1.Filter = "Files|*.jpg;*.jpeg;*.bmp;*.png;*.txt;*.doc;*.docx;*.xls;*.xlsx;*.pdf";
-            openFileDialog1.InitialDirectory = "C:\\";
-            if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
+            openFileDialog.Filter = "Files|*.jpg;*.jpeg;*.bmp;*.png;*.txt;*.doc;*.docx;*.xls;*.xlsx;*.pdf";
+            openFileDialog.InitialDirectory = "C:\\";
+            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                FileInfo fInfo = new FileInfo(openFileDialog1.FileName);
+                FileInfo fInfo = new FileInfo(openFileDialog.FileName);
                 if (fInfo.Length < 2000000)
                 {
-                    attachment5 = openFileDialog1.FileName;
-                    attachment5_safeName = openFileDialog1.SafeFileName;
-                    txtattachment.Text = openFileDialog1.SafeFileName;
+                    attachment5 = openFileDialog.FileName;
+                    attachment5_safeName = openFileDialog.SafeFileName;
+                    txtattachment.Text = openFileDialog.SafeFileName;
                 }
                 else
                 {
@@ -346,7 +346,7 @@ namespace BelleNex
 
         public void supportLogOn()
         {
-            Thread SupportLog = new Thread(new ThreadStart(() =>
+            Thread supportLogThread = new Thread(new ThreadStart(() =>
             {
                 PrisaRex.PrisaRexWrapper.SetPrisaRexHostSettings();
                 if (MainWindow.CurAppSettings.EnableSupportLog == true)
@@ -398,7 +398,7 @@ namespace BelleNex
                     Sup_log.printAntiVirus();
               }
             }));
-            SupportLog.Start();
+            supportLogThread.Start();
         }
 
         public void supportLogStatus()
