@@ -267,11 +267,8 @@ namespace BelleNex
 
         private Encoding GetEncoding()
         {
-            Encoding enc = null;
-
             //here we do ISO 8859-1, which also handles all characters 0..255, decoding might be not required - byte stream is ANSI
-            enc = System.Text.Encoding.GetEncoding("ISO-8859-1");
-            return enc;
+            return System.Text.Encoding.GetEncoding("ISO-8859-1");
         }
 
         private bool ConnectionExists()
@@ -382,7 +379,7 @@ namespace BelleNex
                     PrisaRex.PrisaRexWrapper.writeStringToSupportLog("QuanoRex model: " + App.TheWindow.GetPenModel());
                     PrisaRex.PrisaRexWrapper.writeStringToSupportLog("Quanorex serialnr: " + App.TheWindow.GetPenSerialNr());
                     PrisaRex.PrisaRexWrapper.writeStringToSupportLog("QuanoRex FW version: " + App.TheWindow.GetPenVersion());
-                    string k1 = System.Convert.ToString(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version);String PrisaRex_ver = k1;
+                    String PrisaRex_ver = System.Convert.ToString(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version);
                     PrisaRex.PrisaRexWrapper.writeStringToSupportLog("PrisaRex Version installed: " + PrisaRex_ver);
                     PrisaRex.PrisaRexWrapper.writeStringToSupportLog(Environment.NewLine);
                     PrisaRex.PrisaRexWrapper.writeStringToSupportLog("Running appications:");
