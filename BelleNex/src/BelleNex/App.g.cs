@@ -18,7 +18,7 @@ namespace BelleNex {
         
         private static TX_Text_Control_Words_WPF_Ribbon.MainWindow txMainWindow;
         
-        private bool b;
+        private bool restarting;
         
         private static QuanoRex.Util.SingleInstance si;
         
@@ -77,7 +77,7 @@ namespace BelleNex {
                             // Delete the corrupt user.config files and restart.
                             System.IO.File.Delete(fileName);
                             QuanoRex.Util.ProfileManager.Instance().SaveProfiles();
-                            b = true;
+                            restarting = true;
                             System.Windows.Forms.Application.Restart();
                             System.Windows.Application.Current.Shutdown(0);
                         }
@@ -185,9 +185,9 @@ namespace BelleNex {
                     }
                 }
                 else {
-                    String fatalistsenerr = QuanoRex.Util.TextManager.GetInstance().GetText("TXT_ERR_MSG_ALREADY_IN_USE");
+                    String message = QuanoRex.Util.TextManager.GetInstance().GetText("TXT_ERR_MSG_ALREADY_IN_USE");
                     String caption = QuanoRex.Util.TextManager.GetInstance().GetText("TXT_ERR_MSG_CAPTION");
-                    System.Windows.MessageBox.Show(fatalistsenerr, caption);
+                    System.Windows.MessageBox.Show(message, caption);
                     System.Windows.Application.Current.Shutdown();
                 }
             }
@@ -233,49 +233,49 @@ namespace BelleNex {
             }
             System.Diagnostics.Process[] cpenprocs = System.Diagnostics.Process.GetProcessesByName("QuanoRex");
             if (cpenprocs != null && cpenprocs.Length > 0) {
-                String prcseszextists = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
+                String message = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
                 String caption = ctm.GetText("TXT_ERR_MSG_CAPTION");
-                System.Windows.MessageBox.Show(prcseszextists, caption);
+                System.Windows.MessageBox.Show(message, caption);
                 return false;
             }
             cpenprocs = null;
             cpenprocs = System.Diagnostics.Process.GetProcessesByName("C-Pen");
             if (cpenprocs != null && cpenprocs.Length > 0) {
-                String prcseszextists = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
+                String message = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
                 String caption = ctm.GetText("TXT_ERR_MSG_CAPTION");
-                System.Windows.MessageBox.Show(prcseszextists, caption);
+                System.Windows.MessageBox.Show(message, caption);
                 return false;
             }
             cpenprocs = null;
             cpenprocs = System.Diagnostics.Process.GetProcessesByName("QuanoRex 20");
             if (cpenprocs != null && cpenprocs.Length > 0) {
-                String prcseszextists = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
+                String message = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
                 String caption = ctm.GetText("TXT_ERR_MSG_CAPTION");
-                System.Windows.MessageBox.Show(prcseszextists, caption);
+                System.Windows.MessageBox.Show(message, caption);
                 return false;
             }
             cpenprocs = null;
             cpenprocs = System.Diagnostics.Process.GetProcessesByName("C-Pen 20");
             if (cpenprocs != null && cpenprocs.Length > 0) {
-                String prcseszextists = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
+                String message = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
                 String caption = ctm.GetText("TXT_ERR_MSG_CAPTION");
-                System.Windows.MessageBox.Show(prcseszextists, caption);
+                System.Windows.MessageBox.Show(message, caption);
                 return false;
             }
             cpenprocs = null;
             cpenprocs = System.Diagnostics.Process.GetProcessesByName("CDictionary");
             if (cpenprocs != null && cpenprocs.Length > 0) {
-                String prcseszextists = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
+                String message = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
                 String caption = ctm.GetText("TXT_ERR_MSG_CAPTION");
-                System.Windows.MessageBox.Show(prcseszextists, caption);
+                System.Windows.MessageBox.Show(message, caption);
                 return false;
             }
             cpenprocs = null;
             cpenprocs = System.Diagnostics.Process.GetProcessesByName("PrisaRexWinAppTest");
             if (cpenprocs != null && cpenprocs.Length > 0) {
-                String prcseszextists = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
+                String message = ctm.GetText("TXT_ERR_MSG_QUANOREX_ALREADY_IN_USE");
                 String caption = ctm.GetText("TXT_ERR_MSG_CAPTION");
-                System.Windows.MessageBox.Show(prcseszextists, caption);
+                System.Windows.MessageBox.Show(message, caption);
                 return false;
             }
             cpenprocs = null;
@@ -317,12 +317,12 @@ namespace BelleNex {
             System.Windows.Interop.WindowInteropHelper wndHelper = new System.Windows.Interop.WindowInteropHelper((System.Windows.Window)sender);
             int exStyle = (int)QuanoRex.Util.User32.GetWindowLong(wndHelper.Handle, QuanoRex.Util.User32.GWL_EXSTYLE);
             
-            exStyle |= (int)QuanoRex.Util.User32.WS_EX_TOOLWINDOW;
+            exStyle |= QuanoRex.Util.User32.WS_EX_TOOLWINDOW;
             QuanoRex.Util.User32.SetWindowLong(wndHelper.Handle, QuanoRex.Util.User32.GWL_EXSTYLE, (System.IntPtr)exStyle);
         }
         
         private void Application_Exit(object sender, System.Windows.ExitEventArgs e) {
-            if (b != true) {
+            if (restarting != true) {
                 if (WpfBugWindow != null) {
                     WpfBugWindow.Close();
                     WpfBugWindow = null;
