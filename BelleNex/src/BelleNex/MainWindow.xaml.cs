@@ -1517,7 +1517,7 @@ namespace BelleNex
                 e.Cancel = true;
             }
         }
-        #region Specific AddTtsDropDownItemsional function
+        #region Specific Additional function
 
         private void defaultSettings_Click(object sender, EventArgs e)
         {
@@ -1686,7 +1686,7 @@ namespace BelleNex
         private void selectMenuItemProfile(QuanoRexProfileSettings profileSettings)
         {
             dbg_msg.trace("DEBUG SelectMenuItemProfile");
-            bool res = false;
+            bool found = false;
 
             if (contextMenuStrip != null)
             {
@@ -1698,17 +1698,17 @@ namespace BelleNex
                         tsMenuItem.Checked = false;
                         String defaultString = TextManager.GetInstance().GetText("PROFILE_DEFAULT");
 
-                        if (res == false)
+                        if (found == false)
                         {
                             if (tsMenuItem.Text.Equals(profileSettings.Name) && tsMenuItem.Name.Equals(profileSettings.Name))
                             {
                                 tsMenuItem.Checked = true;
-                                res = true;
+                                found = true;
                             }
                             else if (tsMenuItem.Text.Equals(defaultString) && tsMenuItem.Name.Equals("default") && profileSettings.Name.Equals("default"))
                             {
                                 tsMenuItem.Checked = true;
-                                res = true;
+                                found = true;
                             }
                         }
                     }
@@ -2499,10 +2499,10 @@ namespace BelleNex
                 dbg_msg.trace("btInitThreadStop Wait...for pairpen");
                 btInitThreadStop.WaitOne(10000);
 
-                Boolean res = MainWindow.quanorexHost.PairPen(0ul, "1234");
+                Boolean paired = MainWindow.quanorexHost.PairPen(0ul, "1234");
                 Cursor = currentCursor;
                 if (this.chkBtTimer != null) this.chkBtTimer.Start();
-                return res;
+                return paired;
             }
             catch (QuanoRexException ex)
             {
@@ -2888,10 +2888,10 @@ namespace BelleNex
         {
             if (result == false)
             {
-                String tmpStr = TextManager.GetInstance().GetText("TXT_ERR_MSG_PRISAREX_INIT_FAIL");
+                String message = TextManager.GetInstance().GetText("TXT_ERR_MSG_PRISAREX_INIT_FAIL");
                 if (!QuietShutDown)
                 {
-                    System.Windows.MessageBox.Show(tmpStr, "C-Pen Core",
+                    System.Windows.MessageBox.Show(message, "C-Pen Core",
                         System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
                 dbg_msg.trace("Shutdown()");
@@ -3333,19 +3333,19 @@ namespace BelleNex
 
         public static bool IsApplicationActive()
         {
-            bool res = false;
-            foreach (Object winderOrNull in System.Windows.Application.Current.Windows)
+            bool active = false;
+            foreach (Object window in System.Windows.Application.Current.Windows)
             {
-                if (winderOrNull is Window)
+                if (window is Window)
                 {
-                    if (MainWindow.IsActive((Window)winderOrNull))
+                    if (MainWindow.IsActive((Window)window))
                     {
-                        res = true;
+                        active = true;
                         break;
                     }
                 }
             }
-            return res;
+            return active;
         }
 
         private void QuanoRexHost_newTextEvent(String newText)
