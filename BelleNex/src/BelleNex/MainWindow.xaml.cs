@@ -2581,9 +2581,7 @@ namespace BelleNex
                         profile.AbbyyReadingLangs.AddRange(QuanoRex.Util.UserData.InputLang);
                     }
 
-                    ReadMode.QuanoRexReadingMode mode_ = profile.PenReadMode.Mode;
-
-                    switch (mode_)
+                    switch (profile.PenReadMode.Mode)
                     {
                         case ReadMode.QuanoRexReadingMode.TEXTANDDIGITS:
                             this.SetAbbyyInputLanguages(profile.AbbyyReadingLangs);
@@ -2623,9 +2621,7 @@ namespace BelleNex
             {
                 if (ProfileManager.Instance().ActiveProfile != null)
                 {
-                    ReadMode.QuanoRexReadingMode tmpReadMode = ProfileManager.Instance().ActiveProfile.PenReadMode.Mode;
-
-                    if (tmpReadMode == ReadMode.QuanoRexReadingMode.BARCODE)
+                    if (ProfileManager.Instance().ActiveProfile.PenReadMode.Mode == ReadMode.QuanoRexReadingMode.BARCODE)
                     {
                         retVal = BelleNex.Properties.Resources.QuanoRexIconsBarcode;
                     }
@@ -3327,8 +3323,7 @@ namespace BelleNex
         private static bool IsActive(System.Windows.Window wnd)
         {
             if (wnd == null) return false;
-            bool retVal = User32.GetForegroundWindow() == new System.Windows.Interop.WindowInteropHelper(wnd).Handle;
-            return retVal;
+            return User32.GetForegroundWindow() == new System.Windows.Interop.WindowInteropHelper(wnd).Handle;
         }
 
         public static bool IsApplicationActive()
