@@ -133,13 +133,11 @@ namespace QuanoRex.Util
 
         public static MessageBoxResult ShowUnexpectedError(string text)
         {
-            MessageBoxResult res;
             string errFile = UserData.GetUserDataPath() + "PrisaRex_unexerr.txt";
 
             string msg = string.Format("C-Pen Core has encountered an unexpected error.{0}{0}To get service support for this error send the file:{0}{1}{0}to support@company.example{0}{0}", "\r\n", errFile);
             
-            res = System.Windows.MessageBox.Show(msg, "C-Pen Core - unexpected error occured", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-            return res;
+            return System.Windows.MessageBox.Show(msg, "C-Pen Core - unexpected error occured", MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
     }
 
@@ -267,8 +265,7 @@ namespace QuanoRex.Util
 
         public static int RegisterWindowMessage(string format, params object[] args)
         {
-            string msg = String.Format(format, args);
-            return RegisterWindowMessage(msg);
+            return RegisterWindowMessage(String.Format(format, args));
         }
 
         [DllImport("user32", CharSet = CharSet.Auto)]
@@ -566,8 +563,7 @@ namespace QuanoRex.Util
             string webPage = p_base_web_page + "/webif/status.php";
 
             IList<string> bufferList = new List<string>();
-            String bufferPart = "chk=" + GenerateChkParameter(null);
-            bufferList.Add(bufferPart);
+            bufferList.Add("chk=" + GenerateChkParameter(null));
 
             XmlDocument readerXML = PostWebRequest(webPage, bufferList);
             XmlNode n = readerXML.SelectSingleNode("/reply/status");
@@ -610,8 +606,7 @@ namespace QuanoRex.Util
                 throw new ArgumentException("Invalid local file name", "localFilename");
             }
             p_tempfile = targetFile;
-            Uri myUri = new Uri(uri);
-            downloader.DownloadFileAsync(myUri, p_tempfile);
+            downloader.DownloadFileAsync(new Uri(uri), p_tempfile);
             timer.Start();
 
             return p_tempfile;
@@ -869,9 +864,7 @@ namespace QuanoRex.Util
 
         private Encoding GetEncoding()
         {
-            Encoding encoding =  Encoding.GetEncoding("ISO-8859-1");
-            
-            return encoding;
+            return Encoding.GetEncoding("ISO-8859-1");
         }
 
         public string GenerateChkParameter(string seedValue)
