@@ -538,7 +538,7 @@ namespace QuanoRex.Util
         public event DownloadProgressChangedEventHandler DownloadProgressChangedHandler;
         public event ElapsedEventHandler DownloadTimeoutHandler;
 
-        public QuanoRexWebComm(ISynchronizeInvoke obj)
+        public QuanoRexWebComm(ISynchronizeInvoke synchronizingObject)
         {
             downloader.DownloadFileCompleted += new AsyncCompletedEventHandler(downloader_DownloadFileCompleted);
             downloader.DownloadProgressChanged += new DownloadProgressChangedEventHandler(downloader_DownloadProgressChanged);
@@ -546,7 +546,7 @@ namespace QuanoRex.Util
             timer.Elapsed += new ElapsedEventHandler(timer_TimedEvent);
             timer.Enabled = false;
             timer.AutoReset = false;
-            timer.SynchronizingObject = obj;
+            timer.SynchronizingObject = synchronizingObject;
 
             p_base_web_page = BelleNex.MainWindow.CurAppSettings.QuanoRexBaseUrl;
         }
@@ -691,16 +691,16 @@ namespace QuanoRex.Util
             string webPage = p_base_web_page + "/webif/listctechapplications.php";
 
             IList<string> bufferList = new List<String>();
-            String bufferPart = "";
+            String chkSeed = "";
             if (inId != null)
             {
                 bufferList.Add("id=" + inId);
-                bufferPart = inId;
+                chkSeed = inId;
             }
             else
             {
                 bufferList.Add("id=ALL");
-                bufferPart = "ALL";
+                chkSeed = "ALL";
             }
             if (inType != null)
             {
@@ -710,7 +710,7 @@ namespace QuanoRex.Util
             {
                 bufferList.Add("type=ALL");
             }
-            bufferList.Add("chk=" + GenerateChkParameter(bufferPart));
+            bufferList.Add("chk=" + GenerateChkParameter(chkSeed));
 
             XmlDocument readerXML = PostWebRequest(webPage, bufferList);
             XmlNodeList nodes = readerXML.SelectNodes("/reply/application");
@@ -760,16 +760,16 @@ namespace QuanoRex.Util
                 if (bufferList != null && bufferList.Count > 0)
                 {
                     // Construct the content string
-                    bool firstTime = false;
+                    bool separatorNeeded = false;
                     foreach (String bufferPart in bufferList)
                     {
-                        if (firstTime)
+                        if (separatorNeeded)
                         {
                             bufferB.Append("&");
                         }
                         else
                         {
-                            firstTime = true;
+                            separatorNeeded = true;
                         }
                         bufferB.Append(bufferPart);
                     }
@@ -811,16 +811,16 @@ namespace QuanoRex.Util
                 if (bufferList != null && bufferList.Count > 0)
                 {
                     // Construct the content string
-                    bool firstTime = false;
+                    bool separatorNeeded = false;
                     foreach (String bufferPart in bufferList) 
                     {
-                        if (firstTime) 
+                        if (separatorNeeded) 
                         {
                             bufferB.Append ("&");
                         }
                         else 
                         {
-                            firstTime = true;
+                            separatorNeeded = true;
                         }
                         bufferB.Append (bufferPart);
                     }
