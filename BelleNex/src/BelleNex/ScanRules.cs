@@ -58,9 +58,9 @@ namespace BelleNex {
 		public String GetScanRulesAsString(ScanMode mode) {
 			StringBuilder sb = new StringBuilder();
 			IList<ScanRule> ruleList = this.GetRuleList(mode);
-			// Despite its name, this flag is true once a rule has been written, so $ goes only
+			// This flag is true once a rule has been written, so $ goes only
 			// between entries.
-			bool first = false;
+			bool ruleWritten = false;
 			foreach (ScanRule r in ruleList) {
 				String inStr = r.inStr;
 				String outStr = r.outStr;
@@ -82,13 +82,13 @@ namespace BelleNex {
 					if (outStr.Contains(splitCharRuleStr)) {
 						outStr = outStr.Replace(splitCharRuleStr, "{EQUAL}");
 					}
-					if (first) {
+					if (ruleWritten) {
 						sb.Append(splitCharStr);
 					}
 					sb.Append(inStr);
 					sb.Append(splitCharRuleStr);
 					sb.Append(outStr);
-					first = true;
+					ruleWritten = true;
 				}
 			}
 			return sb.ToString();
