@@ -127,12 +127,11 @@ namespace BelleNex
                 {
                     foreach (QuanoRexProfileSettings profile in availibleProfiles)
                     {
-                        String s = profile.Name;
                         if (!"default".Equals(profile.Name))
                         {
                             // Each profile item is created anew on every rebuild, so its click
                             // handlers never accumulate.
-                            ToolStripMenuItem item = new ToolStripMenuItem(s);
+                            ToolStripMenuItem item = new ToolStripMenuItem(profile.Name);
                             item.Name = profile.Name;
                             item.Click += menuItemProfile_Click;
 
@@ -200,7 +199,7 @@ namespace BelleNex
 
         private ToolStripMenuItem CreateMenuPenStatusItem()
         {
-            ToolStripMenuItem item = new ToolStripMenuItem(); ;
+            ToolStripMenuItem item = new ToolStripMenuItem();
             item.ForeColor = System.Drawing.ColorTranslator.FromHtml("#FF003874");
             return item;
         }
@@ -235,7 +234,6 @@ namespace BelleNex
         /// </summary>
         private void AddTextToCursorItemAndSettings(List<ToolStripItem> menuItems)
         {
-            var currProfileName = ProfileManager.Instance().ActiveProfile;
             if (ProfileManager.Instance().ActiveProfile != null)
             {
                 menuItemTextToCursor.DropDown.Enabled = ProfileManager.Instance().ActiveProfile.Name.Equals("default");
@@ -368,23 +366,23 @@ namespace BelleNex
         private void SingleItemChecked_CheckedChanged(object sender, EventArgs e)
         {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
-            ToolStrip parentForm = (ToolStrip)((ToolStripMenuItem)sender).GetCurrentParent();
+            ToolStrip parentStrip = item.GetCurrentParent();
             // Unchecking fires this handler too; returning early stops that from cascading through
             // the siblings.
-            if (!item.Checked || parentForm == null) return;
-            foreach (Object o in parentForm.Items)
+            if (!item.Checked || parentStrip == null) return;
+            foreach (Object o in parentStrip.Items)
             {
                 try
                 {
-                    ToolStripMenuItem ci = (ToolStripMenuItem)o;
-                    if (ci.CheckState == CheckState.Checked && ci.Equals(item))
+                    ToolStripMenuItem menuItem = (ToolStripMenuItem)o;
+                    if (menuItem.CheckState == CheckState.Checked && menuItem.Equals(item))
                     {
-                        ci.Checked = true;
+                        menuItem.Checked = true;
                     }
                     else
                     {
-                        ci.Image = null;
-                        ci.Checked = false;
+                        menuItem.Image = null;
+                        menuItem.Checked = false;
                     }
                 }
                 catch (InvalidCastException)
