@@ -12,7 +12,7 @@ namespace BelleNex
         #region Fields
         /// <summary>
         /// backBrush stays null with the one-argument constructor, and OnPaint then skips the fill.
-        /// offsetX and offsetY are not used by the shown code.
+        /// offsetX and offsetY are not used.
         /// </summary>
         Brush backBrush;
         int offsetX = 32;
@@ -44,7 +44,7 @@ namespace BelleNex
             : base(text)
         {
             Enabled = false;
-            // The brushes are created here and never disposed by the shown code.
+            // The brushes are created here and never disposed.
             textBrush = new SolidBrush(textColor);
             backBrush = new SolidBrush(backColor);
         }
