@@ -44,10 +44,10 @@ namespace BelleNex.Util
         /// <summary>
         /// The second argument is stored as DatFile and read as the key=value name list.
         /// </summary>
-        public VoiceInfo(string inPilFile, string inTxtFile, bool inInstalled)
+        public VoiceInfo(string inPilFile, string inDatFile, bool inInstalled)
         {
             this.PilFile = inPilFile;
-            this.DatFile = inTxtFile;
+            this.DatFile = inDatFile;
             this.Installed = inInstalled;
             SetInfo(DatFile, PilFile);
         }
@@ -202,25 +202,25 @@ namespace BelleNex.Util
             string readableName = this.Name_en;
             switch (MainWindow.CurAppSettings.ApplicationLanguage)
             {
-                case 5: //German
+                case (int)Constants.TextLanguage.de: //German
                     readableName = this.Name_de;
                     break;
-                case 7: //italian
+                case (int)Constants.TextLanguage.it: //italian
                     readableName = this.Name_it;
                     break;
-                case 4: //french
+                case (int)Constants.TextLanguage.fr: //french
                     readableName = this.Name_fr;
                     break;
-                case 3: //swedish
+                case (int)Constants.TextLanguage.sv: //swedish
                     readableName = this.Name_sv;
                     break;
-                case 6: //spanish
+                case (int)Constants.TextLanguage.es: //spanish
                     readableName = this.Name_es;
                     break;
-                case 9: //russian
+                case (int)Constants.TextLanguage.ru: //russian
                     readableName = this.Name_ru;
                     break;
-                case 8: //korean
+                case (int)Constants.TextLanguage.ko: //korean
                     readableName = this.Name_ko;
                     break;
                
