@@ -53,8 +53,7 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
 
         public IList<BelleNex.Util.VoiceInfo> GetTTSVoices()
         {
-            IList<BelleNex.Util.VoiceInfo> voices = SVOX.SVOXWrapper.GetInstalledVoices();
-            return voices;
+            return SVOX.SVOXWrapper.GetInstalledVoices();
         }
 
         /// <summary>
@@ -120,13 +119,13 @@ namespace BelleNex.TX_Text_Control.QuanoRex_Util
                 // Matching is by the readable name in the current language; if several voices
                 // share it the last one wins, and if none matches speech is still enabled with the
                 // previous voice kept.
-                foreach (BelleNex.Util.VoiceInfo voice1 in availableVoices)
+                foreach (BelleNex.Util.VoiceInfo installedVoice in availableVoices)
                 {
 
-                    if (voice1.getReadableName().Equals(voice))
+                    if (installedVoice.getReadableName().Equals(voice))
                     {
-                        BelleNex.GUI_logic.Settings.CurAppSettings.TtsVoiceGlobal = voice1.Id;
-                        App.TheWindow.GlobalTTSVoice = voice1;
+                        BelleNex.GUI_logic.Settings.CurAppSettings.TtsVoiceGlobal = installedVoice.Id;
+                        App.TheWindow.GlobalTTSVoice = installedVoice;
                     }
                 }
 
