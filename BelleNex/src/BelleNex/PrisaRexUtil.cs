@@ -133,13 +133,11 @@ namespace QuanoRex.Util
 
         public static MessageBoxResult ShowUnexpectedError(string text)
         {
-            MessageBoxResult res;
             string errFile = UserData.GetUserDataPath() + "PrisaRex_unexerr.txt";
 
             string msg = string.Format("C-Pen Core has encountered an unexpected error.{0}{0}To get service support for this error send the file:{0}{1}{0}to support@company.example{0}{0}", "\r\n", errFile);
             
-            res = System.Windows.MessageBox.Show(msg, "C-Pen Core - unexpected error occured", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-            return res;
+            return System.Windows.MessageBox.Show(msg, "C-Pen Core - unexpected error occured", MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
     }
 
@@ -267,8 +265,7 @@ namespace QuanoRex.Util
 
         public static int RegisterWindowMessage(string format, params object[] args)
         {
-            string msg = String.Format(format, args);
-            return RegisterWindowMessage(msg);
+            return RegisterWindowMessage(String.Format(format, args));
         }
 
         [DllImport("user32", CharSet = CharSet.Auto)]
@@ -541,7 +538,7 @@ namespace QuanoRex.Util
         public event DownloadProgressChangedEventHandler DownloadProgressChangedHandler;
         public event ElapsedEventHandler DownloadTimeoutHandler;
 
-        public QuanoRexWebComm(ISynchronizeInvoke obj)
+        public QuanoRexWebComm(ISynchronizeInvoke synchronizingObject)
         {
             downloader.DownloadFileCompleted += new AsyncCompletedEventHandler(downloader_DownloadFileCompleted);
             downloader.DownloadProgressChanged += new DownloadProgressChangedEventHandler(downloader_DownloadProgressChanged);
@@ -549,7 +546,7 @@ namespace QuanoRex.Util
             timer.Elapsed += new ElapsedEventHandler(timer_TimedEvent);
             timer.Enabled = false;
             timer.AutoReset = false;
-            timer.SynchronizingObject = obj;
+            timer.SynchronizingObject = synchronizingObject;
 
             p_base_web_page = BelleNex.MainWindow.CurAppSettings.QuanoRexBaseUrl;
         }
@@ -566,8 +563,7 @@ namespace QuanoRex.Util
             string webPage = p_base_web_page + "/webif/status.php";
 
             IList<string> bufferList = new List<string>();
-            String bufferPart = "chk=" + GenerateChkParameter(null);
-            bufferList.Add(bufferPart);
+            bufferList.Add("chk=" + GenerateChkParameter(null));
 
             XmlDocument readerXML = PostWebRequest(webPage, bufferList);
             XmlNode n = readerXML.SelectSingleNode("/reply/status");
@@ -610,8 +606,7 @@ namespace QuanoRex.Util
                 throw new ArgumentException("Invalid local file name", "localFilename");
             }
             p_tempfile = targetFile;
-            Uri myUri = new Uri(uri);
-            downloader.DownloadFileAsync(myUri, p_tempfile);
+            downloader.DownloadFileAsync(new Uri(uri), p_tempfile);
             timer.Start();
 
             return p_tempfile;
@@ -696,16 +691,16 @@ namespace QuanoRex.Util
             string webPage = p_base_web_page + "/webif/listctechapplications.php";
 
             IList<string> bufferList = new List<String>();
-            String bufferPart = "";
+            String chkSeed = "";
             if (inId != null)
             {
                 bufferList.Add("id=" + inId);
-                bufferPart = inId;
+                chkSeed = inId;
             }
             else
             {
                 bufferList.Add("id=ALL");
-                bufferPart = "ALL";
+                chkSeed = "ALL";
             }
             if (inType != null)
             {
@@ -715,7 +710,7 @@ namespace QuanoRex.Util
             {
                 bufferList.Add("type=ALL");
             }
-            bufferList.Add("chk=" + GenerateChkParameter(bufferPart));
+            bufferList.Add("chk=" + GenerateChkParameter(chkSeed));
 
             XmlDocument readerXML = PostWebRequest(webPage, bufferList);
             XmlNodeList nodes = readerXML.SelectNodes("/reply/application");
@@ -765,16 +760,16 @@ namespace QuanoRex.Util
                 if (bufferList != null && bufferList.Count > 0)
                 {
                     // Construct the content string
-                    bool firstTime = false;
+                    bool separatorNeeded = false;
                     foreach (String bufferPart in bufferList)
                     {
-                        if (firstTime)
+                        if (separatorNeeded)
                         {
                             bufferB.Append("&");
                         }
                         else
                         {
-                            firstTime = true;
+                            separatorNeeded = true;
                         }
                         bufferB.Append(bufferPart);
                     }
@@ -816,16 +811,16 @@ namespace QuanoRex.Util
                 if (bufferList != null && bufferList.Count > 0)
                 {
                     // Construct the content string
-                    bool firstTime = false;
+                    bool separatorNeeded = false;
                     foreach (String bufferPart in bufferList) 
                     {
-                        if (firstTime) 
+                        if (separatorNeeded) 
                         {
                             bufferB.Append ("&");
                         }
                         else 
                         {
-                            firstTime = true;
+                            separatorNeeded = true;
                         }
                         bufferB.Append (bufferPart);
                     }
@@ -869,9 +864,7 @@ namespace QuanoRex.Util
 
         private Encoding GetEncoding()
         {
-            Encoding encoding =  Encoding.GetEncoding("ISO-8859-1");
-            
-            return encoding;
+            return Encoding.GetEncoding("ISO-8859-1");
         }
 
         public string GenerateChkParameter(string seedValue)
